@@ -6,9 +6,10 @@ namespace MailClient.Presentation.Services;
 public interface ISecretSettings
 {
     /// <summary>
-    /// Keys can only be stored and checked for; no method here returns a stored value.
+    /// Keys can be stored, checked for and removed (a null key removes it); no method here returns a
+    /// stored value.
     /// </summary>
-    Task SetTranslatorKeyAsync(string key, CancellationToken cancellationToken);
+    Task SetTranslatorKeyAsync(string? key, CancellationToken cancellationToken);
 
     Task<bool> HasTranslatorKeyAsync(CancellationToken cancellationToken);
 

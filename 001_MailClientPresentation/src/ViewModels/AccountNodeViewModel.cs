@@ -17,12 +17,12 @@ public sealed partial class AccountNodeViewModel : ObservableObject
     public string Title => Account.DisplayName;
     public string Email => Account.Email;
     /// <summary>
-    /// Any provider other than Gmail or Microsoft OAuth is shown as plain IMAP/SMTP.
+    /// Any provider other than Gmail or Microsoft 365 is shown as plain IMAP/SMTP.
     /// </summary>
     public string ProviderLabel => Account.Provider switch
     {
         ProviderKind.Gmail => "Gmail",
-        ProviderKind.MicrosoftOAuth => "Microsoft 365",
+        ProviderKind.Microsoft365 => "Microsoft 365",
         _ => "IMAP/SMTP",
     };
 

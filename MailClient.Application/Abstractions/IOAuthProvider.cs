@@ -1,0 +1,10 @@
+using MailClient.Application.Accounts;
+
+namespace MailClient.Application.Abstractions;
+
+public interface IOAuthProvider
+{
+    string ServiceName { get; }
+
+    OAuthConfigurationStatus ValidateConfiguration();
+}
