@@ -34,7 +34,8 @@ public static class ProtectedData
         if (!File.Exists(path))
         {
             File.WriteAllBytes(path, RandomNumberGenerator.GetBytes(32));
-            File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+            if (!OperatingSystem.IsWindows())
+                File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserWrite);
         }
         return File.ReadAllBytes(path);
     });

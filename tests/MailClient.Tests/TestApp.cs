@@ -1,0 +1,67 @@
+using MailClient.Application.Abstractions;
+using MailClient.Application.Errors;
+using MailClient.Application.Settings;
+using MailClient.Application.Translation;
+using MailClient.Infrastructure;
+using MailClient.Infrastructure.Persistence;
+using MailClient.Infrastructure.Security;
+using MailClient.Infrastructure.Settings;
+using MailClient.Presentation.Services;
+using MailClient.Presentation.ViewModels;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace MailClient.Tests;
+
+/// <summary>The program's services over a fresh data folder, with doubles for the WinUI services.</summary>
+public sealed class TestApp : IDisposable
+{
+    private readonly Lazy<IServiceProvider> _services;
+
+    public TestApp()
+    {
+        Paths = new AppPaths(Path.Combine(Path.GetTempPath(), "mailclient-" + Guid.NewGuid().ToString("N")));
+        Paths.EnsureCreated();
+        _services = new(Build);
+    }
+
+    public AppPaths Paths { get; }
+
+    public T Get<T>() where T : notnull => _services.Value.GetRequiredService<T>();
+
+    public async Task<TestApp> StartAsync()
+    {
+        await Get<SqliteDatabase>().InitializeAsync();
+        return this;
+    }
+
+    public async Task<object?> SqlAsync(string sql)
+    {
+        await using var connection = await Get<SqliteDatabase>().OpenAsync();
+        await using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        return await command.ExecuteScalarAsync();
+    }
+
+    private IServiceProvider Build()
+    {
+        var services = new ServiceCollection();
+        services.AddSingleton(Paths);
+        services.AddSingleton<ISettingsStore>(new JsonSettingsStore(Paths.Settings));
+        services.AddSingleton(new SqliteDatabase(Paths.Database));
+        services.AddSingleton<SqliteMailStore>();
+        services.AddSingleton<IMessageRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
+        services.AddSingleton<ISecretStore>(new DpapiSecretStore(Paths.Secrets));
+        services.AddSingleton<App.Services.DialogService>();
+        services.AddSingleton<IDialogService>(sp => sp.GetRequiredService<App.Services.DialogService>());
+        services.AddSingleton<ISecretSettings, SecretSettings>();
+        services.AddTransient<SettingsViewModel>();
+        return services.BuildServiceProvider();
+    }
+
+    public void Dispose()
+    {
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(Paths.Root, true);
+    }
+}
