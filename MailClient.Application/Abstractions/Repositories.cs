@@ -2,6 +2,21 @@ using MailClient.Domain.Model;
 
 namespace MailClient.Application.Abstractions;
 
+public interface IAccountRepository
+{
+    Task<IReadOnlyList<Account>> GetAccountsAsync(CancellationToken cancellationToken);
+
+    Task SaveAccountAsync(Account account, CancellationToken cancellationToken);
+}
+
+public interface IFolderRepository
+{
+    Task<IReadOnlyList<MailFolder>> GetFoldersAsync(string accountId, CancellationToken cancellationToken);
+
+    /// <summary>Adds new folders and updates names and roles of known ones, matched by full name.</summary>
+    Task SaveFoldersAsync(IEnumerable<MailFolder> folders, CancellationToken cancellationToken);
+}
+
 public interface IMessageRepository
 {
     Task<long> GetCacheSizeBytesAsync(CancellationToken cancellationToken);

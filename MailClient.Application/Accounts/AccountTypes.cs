@@ -55,3 +55,17 @@ public static class OAuthMessages
         _ => ($"Logowanie w {serviceName} nie powiodło się.", "Spróbuj ponownie za chwilę."),
     };
 }
+
+public sealed record OAuthTokens(string AccessToken, string? RefreshToken, DateTimeOffset ExpiresAt, string? Email);
+
+public sealed class OAuthException : Exception
+{
+    public OAuthException(OAuthFailureKind kind, string? code) : base($"OAuth: {kind} ({code})")
+    {
+        Kind = kind;
+        Code = code;
+    }
+
+    public OAuthFailureKind Kind { get; }
+    public string? Code { get; }
+}

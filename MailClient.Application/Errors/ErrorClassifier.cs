@@ -1,5 +1,6 @@
 using System.Data.Common;
 using System.Net.Sockets;
+using MailClient.Application.Accounts;
 using MailKit;
 using MailKit.Security;
 
@@ -17,7 +18,7 @@ public static class ErrorClassifier
         for (var e = exception; e is not null; e = e.InnerException)
             chain.Add(e);
 
-        if (chain.Any(e => e is MailKit.Security.AuthenticationException))
+        if (chain.Any(e => e is MailKit.Security.AuthenticationException or OAuthException))
             return new("Logowanie odrzucone", "Serwer nie przyjął nazwy użytkownika, hasła lub tokenu.",
                 "Sprawdź dane logowania. Konto Google lub Microsoft zaloguj ponownie.");
         if (chain.Any(e => e is SslHandshakeException or System.Security.Authentication.AuthenticationException))

@@ -1,8 +1,11 @@
 using MailClient.Application.Abstractions;
+using MailClient.Application.Accounts;
 using MailClient.Application.Errors;
 using MailClient.Application.Settings;
 using MailClient.Application.Translation;
 using MailClient.Infrastructure;
+using MailClient.Infrastructure.Mail;
+using MailClient.Infrastructure.OAuth;
 using MailClient.Infrastructure.Persistence;
 using MailClient.Infrastructure.Security;
 using MailClient.Infrastructure.Settings;
@@ -27,6 +30,17 @@ public sealed class TestApp : IDisposable
 
     public AppPaths Paths { get; }
 
+    /// <summary>Points Google sign-in at the stand-in and the local mail server; call before the first Get.</summary>
+    public TestApp UseSignInStandIn(string clientId = "test-client", string authorize = "authorize")
+    {
+        var url = $"http://127.0.0.1:{MailServer.SignInPort}/";
+        File.WriteAllText(Paths.OAuthConfig, $$"""
+            { "Google": { "ClientId": "{{clientId}}", "AuthorizationEndpoint": "{{url}}{{authorize}}", "TokenEndpoint": "{{url}}token",
+              "UserInfoEndpoint": "{{url}}userinfo", "ImapHost": "localhost", "ImapPort": 10993, "SmtpHost": "localhost", "SmtpPort": 10465 } }
+            """);
+        return this;
+    }
+
     public T Get<T>() where T : notnull => _services.Value.GetRequiredService<T>();
 
     public async Task<TestApp> StartAsync()
@@ -47,15 +61,26 @@ public sealed class TestApp : IDisposable
     {
         var services = new ServiceCollection();
         services.AddSingleton(Paths);
+        services.AddSingleton(TimeProvider.System);
         services.AddSingleton<ISettingsStore>(new JsonSettingsStore(Paths.Settings));
         services.AddSingleton(new SqliteDatabase(Paths.Database));
         services.AddSingleton<SqliteMailStore>();
+        services.AddSingleton<IAccountRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
+        services.AddSingleton<IFolderRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
         services.AddSingleton<IMessageRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
         services.AddSingleton<ISecretStore>(new DpapiSecretStore(Paths.Secrets));
+        services.AddSingleton(OAuthOptions.Load(Paths.OAuthConfig));
+        services.AddSingleton<IOAuthProvider, GoogleOAuthProvider>();
+        services.AddSingleton<IOAuthProvider, MicrosoftOAuthProvider>();
+        services.AddSingleton<MailAuthenticator>();
+        services.AddSingleton<IMailConnectionFactory, MailKitConnectionFactory>();
+        services.AddSingleton<AccountService>();
+        services.AddSingleton(new HttpClient { Timeout = TimeSpan.FromSeconds(30) });
         services.AddSingleton<App.Services.DialogService>();
         services.AddSingleton<IDialogService>(sp => sp.GetRequiredService<App.Services.DialogService>());
         services.AddSingleton<ISecretSettings, SecretSettings>();
         services.AddTransient<SettingsViewModel>();
+        services.AddTransient<AddAccountViewModel>();
         return services.BuildServiceProvider();
     }
 
