@@ -23,6 +23,17 @@ public interface IMessageRepository
 
     /// <summary>Usuwa zapisane treści i załączniki; nagłówki zostają. Zwraca liczbę wiadomości.</summary>
     Task<int> ClearCachedContentAsync(CancellationToken cancellationToken);
+
+    /// <summary>Newest first; a search matches the subject or the sender.</summary>
+    Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Stores what a sync saw in a folder: the new headers (returned with their ids), the flags of every
+    /// message on the server, and removes what the server no longer has. Local changes not yet sent
+    /// keep their state. A changed UIDVALIDITY drops the folder's stored messages first.
+    /// </summary>
+    Task<IReadOnlyList<MessageSummary>> ApplySyncAsync(MailFolder folder, uint uidValidity, IReadOnlyList<MessageSummary> added,
+        IReadOnlyList<(uint Uid, bool IsRead, bool IsFlagged)> onServer, CancellationToken cancellationToken);
 }
 
 public interface IDraftRepository

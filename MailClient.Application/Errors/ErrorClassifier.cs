@@ -18,7 +18,7 @@ public static class ErrorClassifier
         for (var e = exception; e is not null; e = e.InnerException)
             chain.Add(e);
 
-        if (chain.Any(e => e is MailKit.Security.AuthenticationException or OAuthException))
+        if (NeedsSignIn(exception))
             return new("Logowanie odrzucone", "Serwer nie przyjął nazwy użytkownika, hasła lub tokenu.",
                 "Sprawdź dane logowania. Konto Google lub Microsoft zaloguj ponownie.");
         if (chain.Any(e => e is SslHandshakeException or System.Security.Authentication.AuthenticationException))
@@ -38,4 +38,9 @@ public static class ErrorClassifier
         return new("Wystąpił błąd", "Operacja nie powiodła się.",
             "Spróbuj ponownie. Jeśli problem się powtarza, uruchom aplikację ponownie.");
     }
+
+    /// <summary>The server or the sign-in service refused the account's credentials.</summary>
+    public static bool NeedsSignIn(Exception exception) =>
+        exception is MailKit.Security.AuthenticationException or OAuthException
+        || exception.InnerException is { } inner && NeedsSignIn(inner);
 }

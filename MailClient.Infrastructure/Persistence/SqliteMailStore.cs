@@ -71,6 +71,73 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
     public Task<int> ClearCachedContentAsync(CancellationToken cancellationToken) =>
         ExecuteAsync("DELETE FROM contents", cancellationToken);
 
+    private const string MessageColumns =
+        "id, folder_id, account_id, uid, message_id, subject, from_name, from_address, date, preview, size, is_read, is_flagged, has_attachments, pending";
+
+    public async Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken) =>
+        await QueryAsync($"""
+            SELECT {MessageColumns} FROM messages WHERE folder_id = $folder
+                AND ($search IS NULL OR subject LIKE $search OR from_name LIKE $search OR from_address LIKE $search)
+            ORDER BY date DESC, id DESC LIMIT $limit OFFSET $offset
+            """, ReadMessage, cancellationToken, ("$folder", folderId), ("$search", search is null ? null : $"%{search}%"),
+            ("$limit", limit), ("$offset", offset));
+
+    public async Task<IReadOnlyList<MessageSummary>> ApplySyncAsync(MailFolder folder, uint uidValidity, IReadOnlyList<MessageSummary> added,
+        IReadOnlyList<(uint Uid, bool IsRead, bool IsFlagged)> onServer, CancellationToken cancellationToken)
+    {
+        await using var connection = await _database.OpenAsync(cancellationToken);
+        await using var transaction = connection.BeginTransaction();
+        async Task Run(string sql, params (string, object?)[] args)
+        {
+            await using var command = Command(connection, sql, args);
+            await command.ExecuteNonQueryAsync(cancellationToken);
+        }
+        if (folder.UidValidity != uidValidity)
+            await Run("DELETE FROM messages WHERE folder_id = $folder", ("$folder", folder.Id));
+        var saved = new List<MessageSummary>();
+        foreach (var m in added)
+        {
+            await using var insert = Command(connection, $"""
+                INSERT INTO messages ({MessageColumns[4..]}) VALUES ($folder, $account, $uid, $messageId, $subject, $fromName, $fromAddress,
+                    $date, $preview, $size, $read, $flagged, $attachments, 0)
+                ON CONFLICT (folder_id, uid) DO NOTHING RETURNING id
+                """, [("$folder", folder.Id), ("$account", m.AccountId), ("$uid", m.Uid), ("$messageId", m.MessageId), ("$subject", m.Subject),
+                ("$fromName", m.From?.Name), ("$fromAddress", m.From?.Address), ("$date", m.Date.ToUnixTimeMilliseconds()), ("$preview", m.Preview),
+                ("$size", m.SizeBytes), ("$read", m.IsRead), ("$flagged", m.IsFlagged), ("$attachments", m.HasAttachments)]);
+            if (await insert.ExecuteScalarAsync(cancellationToken) is long id)
+                saved.Add(m with { Id = id, FolderId = folder.Id });
+        }
+        foreach (var (uid, read, flagged) in onServer)
+            await Run("UPDATE messages SET is_read = $read, is_flagged = $flagged WHERE folder_id = $folder AND uid = $uid AND pending = 0",
+                ("$read", read), ("$flagged", flagged), ("$folder", folder.Id), ("$uid", uid));
+        await Run("""
+            DELETE FROM messages WHERE folder_id = $folder AND uid > 0 AND pending = 0 AND uid NOT IN (SELECT value FROM json_each($uids));
+            DELETE FROM contents WHERE message_id NOT IN (SELECT id FROM messages);
+            UPDATE folders SET uid_validity = $validity, last_uid = $lastUid WHERE id = $folder;
+            """, ("$folder", folder.Id), ("$uids", "[" + string.Join(",", onServer.Select(s => s.Uid)) + "]"), ("$validity", uidValidity),
+            ("$lastUid", onServer.Count == 0 ? 0 : onServer.Max(s => s.Uid)));
+        await transaction.CommitAsync(cancellationToken);
+        return saved;
+    }
+
+    private static MessageSummary ReadMessage(SqliteDataReader r) => new()
+    {
+        Id = r.GetInt64(0),
+        FolderId = r.GetInt64(1),
+        AccountId = r.GetString(2),
+        Uid = (uint)r.GetInt64(3),
+        MessageId = r.GetString(4),
+        Subject = r.GetString(5),
+        From = r.IsDBNull(7) ? null : new(r.IsDBNull(6) ? null : r.GetString(6), r.GetString(7)),
+        Date = DateTimeOffset.FromUnixTimeMilliseconds(r.GetInt64(8)),
+        Preview = r.GetString(9),
+        SizeBytes = r.GetInt64(10),
+        IsRead = r.GetBoolean(11),
+        IsFlagged = r.GetBoolean(12),
+        HasAttachments = r.GetBoolean(13),
+        HasPendingChanges = r.GetBoolean(14),
+    };
+
     private static SqliteCommand Command(SqliteConnection connection, string sql, (string Name, object? Value)[] args)
     {
         var command = connection.CreateCommand();

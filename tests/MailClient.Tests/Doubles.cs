@@ -26,3 +26,25 @@ public sealed class DialogService : IDialogService
 
     public Task<string?> PickFolderAsync() => throw new NotSupportedException();
 }
+
+/// <summary>Test double for the toast and sound notifier: records each alert.</summary>
+public sealed class NewMailSoundPlayer : INewMailNotifier
+{
+    public List<NewMailItem> Items { get; } = [];
+
+    public void NotifyNewMail(int count, IReadOnlyList<NewMailItem> latest)
+    {
+        lock (Items)
+            Items.AddRange(latest);
+    }
+
+    public void PlayPreview()
+    {
+    }
+}
+
+/// <summary>Runs posted actions at once, on the caller's thread.</summary>
+public sealed class UiDispatcher : IUiDispatcher
+{
+    public void Post(Action action) => action();
+}

@@ -1,6 +1,8 @@
 using System.Diagnostics;
+using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Security;
+using MimeKit;
 
 namespace MailClient.Tests;
 
@@ -39,6 +41,16 @@ public sealed class MailServer : IDisposable
         await client.ConnectAsync("localhost", 10993, SecureSocketOptions.SslOnConnect);
         await client.AuthenticateAsync(user, user.Split('@')[0] + "-haslo");
         return client;
+    }
+
+    public static async Task AppendAsync(string user, params (string Subject, bool Seen)[] messages)
+    {
+        using var client = await ImapAsync(user + "@localhost");
+        var start = DateTimeOffset.UtcNow.AddMinutes(-messages.Length);
+        await client.Inbox.AppendAsync(messages.Select((m, i) => (IAppendRequest)new AppendRequest(new MimeMessage(
+            [new MailboxAddress("Zenon Nadawca", "zenon@example.com")], [MailboxAddress.Parse(user + "@localhost")], m.Subject,
+            new TextPart("plain") { Text = "Treść: " + m.Subject }) { Date = start.AddMinutes(i) },
+            m.Seen ? MessageFlags.Seen : MessageFlags.None)).ToList());
     }
 
     private static void Run(string command)

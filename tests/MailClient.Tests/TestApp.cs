@@ -1,12 +1,14 @@
 using MailClient.Application.Abstractions;
 using MailClient.Application.Accounts;
-using MailClient.Application.Errors;
+using MailClient.Application.Resilience;
+using MailClient.Application.Sync;
 using MailClient.Application.Settings;
-using MailClient.Application.Translation;
+using MailClient.Domain.Model;
 using MailClient.Infrastructure;
 using MailClient.Infrastructure.Mail;
 using MailClient.Infrastructure.OAuth;
 using MailClient.Infrastructure.Persistence;
+using MailClient.Infrastructure.Platform;
 using MailClient.Infrastructure.Security;
 using MailClient.Infrastructure.Settings;
 using MailClient.Presentation.Services;
@@ -75,6 +77,16 @@ public sealed class TestApp : IDisposable
         services.AddSingleton<MailAuthenticator>();
         services.AddSingleton<IMailConnectionFactory, MailKitConnectionFactory>();
         services.AddSingleton<AccountService>();
+        services.AddSingleton(RetryOptions.Default);
+        services.AddSingleton<IJitterSource, RandomJitterSource>();
+        services.AddSingleton<RetryPolicy>();
+        services.AddSingleton<IInboxWatcher, MailKitInboxWatcher>();
+        services.AddSingleton<INetworkStatus, NetworkStatus>();
+        services.AddSingleton<SyncService>();
+        services.AddSingleton<App.Services.NewMailSoundPlayer>();
+        services.AddSingleton<INewMailNotifier>(sp => sp.GetRequiredService<App.Services.NewMailSoundPlayer>());
+        services.AddSingleton<IUiDispatcher, App.Services.UiDispatcher>();
+        services.AddSingleton<ShellViewModel>();
         services.AddSingleton(new HttpClient { Timeout = TimeSpan.FromSeconds(30) });
         services.AddSingleton<App.Services.DialogService>();
         services.AddSingleton<IDialogService>(sp => sp.GetRequiredService<App.Services.DialogService>());
@@ -84,8 +96,29 @@ public sealed class TestApp : IDisposable
         return services.BuildServiceProvider();
     }
 
+    /// <summary>Adds USER@localhost on the test server through the Add account form.</summary>
+    public async Task<Account> AddAccountAsync(string user)
+    {
+        var form = AccountTests.Form(this, user);
+        Account? added = null;
+        form.AccountAdded += (_, a) => added = a;
+        await form.AddCustomCommand.ExecuteAsync(null);
+        return added ?? throw new InvalidOperationException(form.ErrorMessage);
+    }
+
+    public static async Task Until(Func<bool> condition, int seconds = 30)
+    {
+        for (var waited = 0; !condition(); waited += 50)
+        {
+            Assert.True(waited < seconds * 1000, "Nie doczekano się stanu.");
+            await Task.Delay(50);
+        }
+    }
+
     public void Dispose()
     {
+        if (_services.IsValueCreated)
+            ((IDisposable)_services.Value).Dispose();
         SqliteConnection.ClearAllPools();
         Directory.Delete(Paths.Root, true);
     }

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Local mail server for the tests (Dovecot IMAP + submission over TLS, relaying to maildrop.py).
-# Usage: mailserver.sh start|stop|resume DIR SIGNIN_PORT. Users: anna@localhost, bartek@localhost.
+# Usage: mailserver.sh start|stop|resume DIR SIGNIN_PORT. Users NAME@localhost with password NAME-haslo.
 set -eu
 dir=$2; conf=$dir/dovecot.conf; here=$(cd "$(dirname "$0")" && pwd)
 wait_port() { for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null && return; sleep 0.1; done; exit 1; }
@@ -15,8 +15,9 @@ rm -rf "$dir" && mkdir -p "$dir/run" "$dir/state"
 openssl req -x509 -newkey rsa:2048 -nodes -keyout "$dir/key.pem" -out "$dir/cert.pem" -days 3650 -subj "/CN=localhost" \
   -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -addext "basicConstraints=critical,CA:TRUE" 2>/dev/null
 cp "$dir/cert.pem" /usr/local/share/ca-certificates/mailclient-test.crt && update-ca-certificates >/dev/null 2>&1
-printf 'anna@localhost:{PLAIN}anna-haslo\nbartek@localhost:{PLAIN}bartek-haslo\n' > "$dir/users"
-for u in anna@localhost bartek@localhost; do mkdir -p "$dir/home/$u/Maildir/"{cur,new,tmp}; done
+for u in anna bartek celina dorota ewa filip; do
+  echo "$u@localhost:{PLAIN}$u-haslo" >> "$dir/users"; mkdir -p "$dir/home/$u@localhost/Maildir/"{cur,new,tmp}
+done
 chown -R dovecot:dovecot "$dir/home"
 printf 'introspection_mode = post\nintrospection_url = http://127.0.0.1:%s/introspect\nusername_attribute = email\nactive_attribute = active\nactive_value = true\n' "$3" > "$dir/oauth2.conf.ext"
 cat > "$conf" <<CONF

@@ -11,5 +11,7 @@ public enum ViewState
     /// </summary>
     Empty,
     NoResults,
-    Error
+    Error,
+    /// <summary>Nothing stored for the folder and no connection to fetch it.</summary>
+    Offline
 }
