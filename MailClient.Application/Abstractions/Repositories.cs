@@ -1,3 +1,4 @@
+using MailClient.Application.Operations;
 using MailClient.Domain.Model;
 
 namespace MailClient.Application.Abstractions;
@@ -13,6 +14,8 @@ public interface IFolderRepository
 {
     Task<IReadOnlyList<MailFolder>> GetFoldersAsync(string accountId, CancellationToken cancellationToken);
 
+    Task<MailFolder?> GetFolderAsync(long id, CancellationToken cancellationToken);
+
     /// <summary>Adds new folders and updates names and roles of known ones, matched by full name.</summary>
     Task SaveFoldersAsync(IEnumerable<MailFolder> folders, CancellationToken cancellationToken);
 }
@@ -23,6 +26,14 @@ public interface IMessageRepository
 
     /// <summary>Usuwa zapisane treści i załączniki; nagłówki zostają. Zwraca liczbę wiadomości.</summary>
     Task<int> ClearCachedContentAsync(CancellationToken cancellationToken);
+
+    Task<MessageSummary?> GetMessageAsync(long id, CancellationToken cancellationToken);
+
+    /// <summary>The stored MIME source of a message, if its content is cached.</summary>
+    Task<byte[]?> GetContentAsync(long messageId, CancellationToken cancellationToken);
+
+    /// <summary>Stores the MIME source, then drops the oldest stored contents beyond the cache limit.</summary>
+    Task SaveContentAsync(long messageId, byte[] raw, long maxCacheBytes, CancellationToken cancellationToken);
 
     /// <summary>Newest first; a search matches the subject or the sender.</summary>
     Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken);
@@ -39,4 +50,23 @@ public interface IMessageRepository
 public interface IDraftRepository
 {
     Task<Draft?> GetDraftAsync(Guid id, CancellationToken cancellationToken);
+}
+
+public interface IOperationRepository
+{
+    /// <summary>Changes the stored message at once, marks it pending and queues the change, in one step.</summary>
+    Task<MessageSummary> QueueMessageChangeAsync(long messageId, OperationKind kind, long? targetFolderId, CancellationToken cancellationToken);
+
+    /// <summary>Waiting operations in the order they were made; conflicts are left out.</summary>
+    Task<IReadOnlyList<PendingOperation>> GetQueueAsync(CancellationToken cancellationToken);
+
+    /// <summary>Removes the done operation; a move stores the message's new UID, or drops the local copy when there is none.</summary>
+    Task CompleteAsync(PendingOperation operation, uint? movedUid, CancellationToken cancellationToken);
+
+    Task MarkConflictAsync(PendingOperation operation, string error, CancellationToken cancellationToken);
+
+    Task<int> GetConflictCountAsync(CancellationToken cancellationToken);
+
+    /// <summary>Forgets the conflicts; their messages are taken again from the server at the next sync.</summary>
+    Task DismissConflictsAsync(CancellationToken cancellationToken);
 }

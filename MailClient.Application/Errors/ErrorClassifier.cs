@@ -18,6 +18,8 @@ public static class ErrorClassifier
         for (var e = exception; e is not null; e = e.InnerException)
             chain.Add(e);
 
+        if (exception is UserFacingException known)
+            return known.Error;
         if (NeedsSignIn(exception))
             return new("Logowanie odrzucone", "Serwer nie przyjął nazwy użytkownika, hasła lub tokenu.",
                 "Sprawdź dane logowania. Konto Google lub Microsoft zaloguj ponownie.");

@@ -17,6 +17,22 @@ public static partial class HtmlSanitizer
         return BlankLines().Replace(string.Join("\n", lines), "\n\n").Trim();
     }
 
+    /// <summary>Points every image loaded from the web at nothing, so opening the message tells no sender it was read.</summary>
+    public static string BlockExternalImages(string html, out int blocked)
+    {
+        var count = 0;
+        var result = ExternalImage().Replace(html, m =>
+        {
+            count++;
+            return m.Groups[1].Value + "blocked:";
+        });
+        blocked = count;
+        return result;
+    }
+
+    [GeneratedRegex(@"(<img\b[^>]*?\ssrc\s*=\s*[""']?\s*)https?:", RegexOptions.IgnoreCase)]
+    private static partial Regex ExternalImage();
+
     [GeneratedRegex(@"<(script|style|head)\b.*?</\1\s*>|<!--.*?-->", RegexOptions.IgnoreCase | RegexOptions.Singleline)]
     private static partial Regex HiddenParts();
 

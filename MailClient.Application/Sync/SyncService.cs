@@ -1,8 +1,11 @@
 using MailClient.Application.Abstractions;
+using MailClient.Application.Html;
 using MailClient.Application.Resilience;
+using MailClient.Application.Settings;
 using MailClient.Domain.Model;
 using MailKit;
 using MailKit.Net.Imap;
+using MimeKit;
 using MailFolder = MailClient.Domain.Model.MailFolder;
 using MessageSummary = MailClient.Domain.Model.MessageSummary;
 
@@ -24,10 +27,12 @@ public sealed class SyncService
     private readonly IMessageRepository _messages;
     private readonly IMailConnectionFactory _connections;
     private readonly RetryPolicy _retry;
+    private readonly AppLimits _limits;
 
     public SyncService(IAccountRepository accounts, IFolderRepository folders, IMessageRepository messages,
-        IMailConnectionFactory connections, RetryPolicy retry)
+        IMailConnectionFactory connections, RetryPolicy retry, AppLimits limits)
     {
+        _limits = limits;
         _accounts = accounts;
         _folders = folders;
         _messages = messages;
@@ -89,6 +94,55 @@ public sealed class SyncService
             cancellationToken);
         await remote.CloseAsync(false, cancellationToken);
         return folder.Role == FolderRole.Inbox && known > 0 ? saved.Where(m => !m.IsRead) : [];
+    }
+
+    /// <summary>
+    /// The message's MIME source: from the cache, else fetched once and stored. Null when the message
+    /// is larger than the message size limit and was not fetched.
+    /// </summary>
+    public async Task<MimeMessage?> GetMessageAsync(MessageSummary summary, CancellationToken cancellationToken)
+    {
+        if (await _messages.GetContentAsync(summary.Id, cancellationToken) is { } cached)
+            return await MimeMessage.LoadAsync(new MemoryStream(cached), cancellationToken);
+        if (summary.SizeBytes > _limits.MaxMessageBytes)
+            return null;
+        var folder = await _folders.GetFolderAsync(summary.FolderId, cancellationToken);
+        var account = (await _accounts.GetAccountsAsync(cancellationToken)).First(a => a.Id == summary.AccountId);
+        using var client = await _connections.ConnectImapAsync(account, cancellationToken);
+        var remote = await client.GetFolderAsync(folder!.FullName, cancellationToken);
+        await remote.OpenAsync(FolderAccess.ReadOnly, cancellationToken);
+        var message = await remote.GetMessageAsync(new UniqueId(summary.Uid), cancellationToken);
+        await client.DisconnectAsync(true, cancellationToken);
+        using var raw = new MemoryStream();
+        await message.WriteToAsync(raw, cancellationToken);
+        await _messages.SaveContentAsync(summary.Id, raw.ToArray(), _limits.MaxCacheBytes, cancellationToken);
+        return message;
+    }
+
+    public async Task<MessageDetail?> GetDetailAsync(MessageSummary summary, CancellationToken cancellationToken) =>
+        await GetMessageAsync(summary, cancellationToken) is { } message
+            ? new()
+            {
+                Summary = summary,
+                To = message.To.Mailboxes.Select(m => new EmailAddress(m.Name, m.Address)).ToList(),
+                Cc = message.Cc.Mailboxes.Select(m => new EmailAddress(m.Name, m.Address)).ToList(),
+                References = message.References.Count == 0 ? null : string.Join(" ", message.References.Select(r => $"<{r}>")),
+                BodyText = message.TextBody ?? HtmlSanitizer.HtmlToPlainText(message.HtmlBody),
+                BodyHtml = message.HtmlBody,
+                Attachments = message.Attachments.Select((part, i) => new AttachmentInfo(i,
+                    part is MimePart mime ? mime.FileName ?? "załącznik" : "wiadomość.eml", part.ContentType.MimeType, Decode(part).LongLength)).ToList(),
+            }
+            : null;
+
+    /// <summary>An attachment's decoded bytes; an attached message gives its MIME source.</summary>
+    public static byte[] Decode(MimeEntity part)
+    {
+        using var stream = new MemoryStream();
+        if (part is MimePart mime)
+            mime.Content!.DecodeTo(stream);
+        else
+            ((MessagePart)part).Message!.WriteTo(stream);
+        return stream.ToArray();
     }
 
     private static MessageSummary ToSummary(IMessageSummary s, Account account)

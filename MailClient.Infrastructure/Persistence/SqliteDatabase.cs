@@ -17,7 +17,7 @@ public sealed class SqliteDatabase
         CREATE TABLE messages (id INTEGER PRIMARY KEY, folder_id INTEGER NOT NULL, account_id TEXT NOT NULL, uid INTEGER NOT NULL,
             message_id TEXT NOT NULL, subject TEXT NOT NULL, from_name TEXT, from_address TEXT, date INTEGER NOT NULL,
             preview TEXT NOT NULL, size INTEGER NOT NULL, is_read INTEGER NOT NULL, is_flagged INTEGER NOT NULL,
-            has_attachments INTEGER NOT NULL, pending INTEGER NOT NULL DEFAULT 0, previous_folder_id INTEGER,
+            has_attachments INTEGER NOT NULL, pending INTEGER NOT NULL DEFAULT 0,
             UNIQUE (folder_id, uid));
         CREATE INDEX messages_by_date ON messages (folder_id, date DESC);
         CREATE TABLE contents (message_id INTEGER PRIMARY KEY, raw BLOB NOT NULL);
@@ -25,7 +25,7 @@ public sealed class SqliteDatabase
             bcc_list TEXT NOT NULL, subject TEXT NOT NULL, body TEXT NOT NULL, state INTEGER NOT NULL, last_error TEXT,
             in_reply_to TEXT, refs TEXT, updated INTEGER NOT NULL);
         CREATE TABLE operations (id INTEGER PRIMARY KEY, kind INTEGER NOT NULL, message_id INTEGER, folder_id INTEGER,
-            uid INTEGER, draft_id TEXT, conflict INTEGER NOT NULL DEFAULT 0, last_error TEXT);
+            uid INTEGER, target_folder_id INTEGER, draft_id TEXT, conflict INTEGER NOT NULL DEFAULT 0, last_error TEXT);
         PRAGMA user_version = 1;
         """;
 

@@ -1,10 +1,11 @@
 using MailClient.Application.Abstractions;
+using MailClient.Application.Operations;
 using MailClient.Domain.Model;
 using Microsoft.Data.Sqlite;
 
 namespace MailClient.Infrastructure.Persistence;
 
-public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMessageRepository
+public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMessageRepository, IOperationRepository
 {
     private readonly SqliteDatabase _database;
 
@@ -44,6 +45,11 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
             ORDER BY CASE f.role WHEN 0 THEN 99 ELSE f.role END, f.display_name
             """, ReadFolder, cancellationToken, ("$account", accountId));
 
+    public async Task<MailFolder?> GetFolderAsync(long id, CancellationToken cancellationToken) =>
+        (await QueryAsync("""
+            SELECT f.id, f.account_id, f.full_name, f.display_name, f.role, f.uid_validity, f.last_uid, 0 FROM folders f WHERE f.id = $id
+            """, ReadFolder, cancellationToken, ("$id", id))).SingleOrDefault();
+
     public async Task SaveFoldersAsync(IEnumerable<MailFolder> folders, CancellationToken cancellationToken)
     {
         foreach (var folder in folders)
@@ -73,6 +79,19 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
 
     private const string MessageColumns =
         "id, folder_id, account_id, uid, message_id, subject, from_name, from_address, date, preview, size, is_read, is_flagged, has_attachments, pending";
+
+    public async Task<MessageSummary?> GetMessageAsync(long id, CancellationToken cancellationToken) =>
+        (await QueryAsync($"SELECT {MessageColumns} FROM messages WHERE id = $id", ReadMessage, cancellationToken, ("$id", id))).SingleOrDefault();
+
+    public async Task<byte[]?> GetContentAsync(long messageId, CancellationToken cancellationToken) =>
+        (byte[]?)await ScalarAsync("SELECT raw FROM contents WHERE message_id = $id", cancellationToken, ("$id", messageId));
+
+    public Task SaveContentAsync(long messageId, byte[] raw, long maxCacheBytes, CancellationToken cancellationToken) =>
+        ExecuteAsync("""
+            INSERT OR REPLACE INTO contents VALUES ($id, $raw);
+            DELETE FROM contents WHERE message_id != $id
+                AND (SELECT SUM(length(raw)) FROM contents newer WHERE newer.message_id >= contents.message_id) > $max;
+            """, cancellationToken, ("$id", messageId), ("$raw", raw), ("$max", maxCacheBytes));
 
     public async Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken) =>
         await QueryAsync($"""
@@ -119,6 +138,60 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
         await transaction.CommitAsync(cancellationToken);
         return saved;
     }
+
+    public async Task<MessageSummary> QueueMessageChangeAsync(long messageId, OperationKind kind, long? targetFolderId, CancellationToken cancellationToken)
+    {
+        var change = kind switch
+        {
+            OperationKind.MarkRead => "is_read = 1",
+            OperationKind.MarkUnread => "is_read = 0",
+            OperationKind.Flag => "is_flagged = 1",
+            OperationKind.Unflag => "is_flagged = 0",
+            _ => "folder_id = $target, uid = -id",
+        };
+        await ExecuteAsync($"""
+            INSERT INTO operations (kind, message_id, folder_id, uid, target_folder_id)
+                SELECT $kind, id, folder_id, uid, $target FROM messages WHERE id = $id;
+            UPDATE messages SET {change}, pending = 1 WHERE id = $id;
+            """, cancellationToken, ("$kind", (int)kind), ("$id", messageId), ("$target", targetFolderId));
+        return (await GetMessageAsync(messageId, cancellationToken))!;
+    }
+
+    public async Task<IReadOnlyList<PendingOperation>> GetQueueAsync(CancellationToken cancellationToken) =>
+        await QueryAsync("SELECT id, kind, message_id, folder_id, uid, target_folder_id, draft_id FROM operations WHERE conflict = 0 ORDER BY id",
+            r => new PendingOperation
+            {
+                Id = r.GetInt64(0),
+                Kind = (OperationKind)r.GetInt32(1),
+                MessageId = r.IsDBNull(2) ? null : r.GetInt64(2),
+                FolderId = r.IsDBNull(3) ? null : r.GetInt64(3),
+                Uid = r.IsDBNull(4) ? 0 : (uint)r.GetInt64(4),
+                TargetFolderId = r.IsDBNull(5) ? null : r.GetInt64(5),
+                DraftId = r.IsDBNull(6) ? null : Guid.Parse(r.GetString(6)),
+            }, cancellationToken);
+
+    public Task CompleteAsync(PendingOperation operation, uint? movedUid, CancellationToken cancellationToken) =>
+        ExecuteAsync("""
+            DELETE FROM operations WHERE id = $op;
+            UPDATE messages SET uid = COALESCE($uid, uid) WHERE id = $message AND $move = 1;
+            DELETE FROM messages WHERE id = $message AND $move = 1 AND $uid IS NULL;
+            UPDATE messages SET pending = 0 WHERE id = $message AND NOT EXISTS (SELECT 1 FROM operations WHERE message_id = $message);
+            """, cancellationToken, ("$op", operation.Id), ("$uid", movedUid), ("$message", operation.MessageId),
+            ("$move", operation.Kind == OperationKind.Move));
+
+    public Task MarkConflictAsync(PendingOperation operation, string error, CancellationToken cancellationToken) =>
+        ExecuteAsync("UPDATE operations SET conflict = 1, last_error = $error WHERE id = $id", cancellationToken, ("$id", operation.Id), ("$error", error));
+
+    public async Task<int> GetConflictCountAsync(CancellationToken cancellationToken) =>
+        Convert.ToInt32(await ScalarAsync("SELECT COUNT(*) FROM operations WHERE conflict = 1", cancellationToken));
+
+    public Task DismissConflictsAsync(CancellationToken cancellationToken) =>
+        ExecuteAsync("""
+            DELETE FROM operations WHERE conflict = 1;
+            UPDATE messages SET pending = 0 WHERE pending = 1 AND id NOT IN (SELECT message_id FROM operations WHERE message_id IS NOT NULL);
+            DELETE FROM messages WHERE uid <= 0 AND pending = 0;
+            UPDATE folders SET last_uid = 0;
+            """, cancellationToken);
 
     private static MessageSummary ReadMessage(SqliteDataReader r) => new()
     {

@@ -24,7 +24,9 @@ public sealed class DialogService : IDialogService
         return Task.CompletedTask;
     }
 
-    public Task<string?> PickFolderAsync() => throw new NotSupportedException();
+    public string? PickedFolder { get; set; }
+
+    public Task<string?> PickFolderAsync() => Task.FromResult(PickedFolder);
 }
 
 /// <summary>Test double for the toast and sound notifier: records each alert.</summary>

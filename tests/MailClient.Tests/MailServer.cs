@@ -43,6 +43,12 @@ public sealed class MailServer : IDisposable
         return client;
     }
 
+    public static async Task AppendAsync(string user, MimeMessage message)
+    {
+        using var client = await ImapAsync(user + "@localhost");
+        await client.Inbox.AppendAsync(message);
+    }
+
     public static async Task AppendAsync(string user, params (string Subject, bool Seen)[] messages)
     {
         using var client = await ImapAsync(user + "@localhost");

@@ -1,5 +1,7 @@
 using MailClient.Application.Abstractions;
 using MailClient.Application.Accounts;
+using MailClient.Application.Attachments;
+using MailClient.Application.Operations;
 using MailClient.Application.Resilience;
 using MailClient.Application.Sync;
 using MailClient.Application.Settings;
@@ -83,6 +85,12 @@ public sealed class TestApp : IDisposable
         services.AddSingleton<IInboxWatcher, MailKitInboxWatcher>();
         services.AddSingleton<INetworkStatus, NetworkStatus>();
         services.AddSingleton<SyncService>();
+        services.AddSingleton<IOperationRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
+        services.AddSingleton(sp => sp.GetRequiredService<ISettingsStore>().Current.ToLimits());
+        services.AddSingleton<OperationProcessor>();
+        services.AddSingleton<MessageActionService>();
+        services.AddSingleton<AttachmentService>();
+        services.AddSingleton<MessageReaderViewModel>();
         services.AddSingleton<App.Services.NewMailSoundPlayer>();
         services.AddSingleton<INewMailNotifier>(sp => sp.GetRequiredService<App.Services.NewMailSoundPlayer>());
         services.AddSingleton<IUiDispatcher, App.Services.UiDispatcher>();

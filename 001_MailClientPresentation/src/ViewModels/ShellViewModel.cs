@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MailClient.Application.Abstractions;
 using MailClient.Application.Errors;
+using MailClient.Application.Operations;
 using MailClient.Application.Resilience;
 using MailClient.Application.Settings;
 using MailClient.Application.Sync;
@@ -19,6 +20,8 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     private readonly IFolderRepository _folders;
     private readonly IMessageRepository _messages;
     private readonly SyncService _sync;
+    private readonly OperationProcessor _processor;
+    private readonly IOperationRepository _operations;
     private readonly IInboxWatcher _watcher;
     private readonly INetworkStatus _network;
     private readonly INewMailNotifier _notifier;
@@ -26,6 +29,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     private readonly ISettingsStore _settings;
     private readonly TimeProvider _time;
     private readonly CancellationTokenSource _stop = new();
+    private readonly SemaphoreSlim _serverWork = new(1, 1);
     private CancellationTokenSource? _watching;
     private Task? _initialization;
     private Task _loading = Task.CompletedTask;
@@ -46,11 +50,22 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     [ObservableProperty] [NotifyPropertyChangedFor(nameof(ConnectionText))] private bool _isOnline = true;
     [ObservableProperty] private UserFacingError? _banner;
     [ObservableProperty] private bool _showNoAccounts;
+    [ObservableProperty] private int _conflictCount;
 
     public ShellViewModel(IAccountRepository accounts, IFolderRepository folders, IMessageRepository messages, SyncService sync,
-        IInboxWatcher watcher, INetworkStatus network, INewMailNotifier notifier, IUiDispatcher dispatcher,
-        ISettingsStore settings, TimeProvider time)
+        OperationProcessor processor, IOperationRepository operations, IInboxWatcher watcher, INetworkStatus network,
+        INewMailNotifier notifier, IUiDispatcher dispatcher, ISettingsStore settings, TimeProvider time, MessageReaderViewModel reader)
     {
+        _processor = processor;
+        _operations = operations;
+        Reader = reader;
+        reader.ComposeRequested += (_, request) => ComposeRequested?.Invoke(this, request);
+        reader.MessageChanged += async (_, _) =>
+        {
+            await RefreshAccountsAsync();
+            await LoadAsync(false);
+            await ProcessQueueAsync(CancellationToken.None);
+        };
         _accounts = accounts;
         _folders = folders;
         _messages = messages;
@@ -63,6 +78,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
         _time = time;
     }
 
+    public MessageReaderViewModel Reader { get; }
     public ObservableCollection<AccountNodeViewModel> Accounts { get; } = [];
     public ObservableCollection<MessageItemViewModel> Messages { get; } = [];
     public bool IsSearchActive => !string.IsNullOrWhiteSpace(SearchQuery);
@@ -85,6 +101,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
                 SyncNowCommand.Execute(null);
         });
         await RefreshAccountsAsync();
+        ConflictCount = await _operations.GetConflictCountAsync(CancellationToken.None);
         SelectedFolder ??= Accounts.SelectMany(a => a.Folders).FirstOrDefault();
         SyncNowCommand.Execute(null);
         _ = SyncPeriodicallyAsync();
@@ -115,7 +132,40 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     [RelayCommand]
     private void ClearSearch() => SearchQuery = string.Empty;
 
-    /// <summary>A request during a running sync makes that sync run once more instead of starting another.</summary>
+    /// <summary>Sends the queued changes and messages; each compose window calls it after Send.</summary>
+    public async Task ProcessQueueAsync(CancellationToken cancellationToken)
+    {
+        await _serverWork.WaitAsync(cancellationToken);
+        try
+        {
+            await ProcessQueueCoreAsync(cancellationToken);
+        }
+        finally
+        {
+            _serverWork.Release();
+        }
+        await RefreshAccountsAsync();
+        await LoadAsync(false);
+    }
+
+    private async Task ProcessQueueCoreAsync(CancellationToken cancellationToken)
+    {
+        await _processor.ProcessAsync(cancellationToken);
+        ConflictCount = await _operations.GetConflictCountAsync(cancellationToken);
+    }
+
+    [RelayCommand]
+    private async Task DismissConflictsAsync()
+    {
+        await _operations.DismissConflictsAsync(CancellationToken.None);
+        ConflictCount = 0;
+        await SyncNowAsync();
+    }
+
+    /// <summary>
+    /// Queued changes go out first, then the accounts are synced. A request during a running sync makes
+    /// that sync run once more instead of starting another.
+    /// </summary>
     [RelayCommand]
     private async Task SyncNowAsync()
     {
@@ -125,6 +175,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
             return;
         }
         IsSyncing = true;
+        await _serverWork.WaitAsync();
         try
         {
             do
@@ -132,6 +183,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
                 _syncRequested = false;
                 IsSyncProgressIndeterminate = true;
                 SyncStatusText = "Synchronizacja…";
+                await ProcessQueueCoreAsync(_stop.Token);
                 var report = await _sync.SyncAsync(new Progress<double>(p =>
                 {
                     IsSyncProgressIndeterminate = false;
@@ -149,6 +201,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
         }
         finally
         {
+            _serverWork.Release();
             IsSyncing = false;
         }
     }
