@@ -50,12 +50,21 @@ public interface IMessageRepository
 public interface IDraftRepository
 {
     Task<Draft?> GetDraftAsync(Guid id, CancellationToken cancellationToken);
+
+    /// <summary>The account's local drafts, last changed first.</summary>
+    Task<IReadOnlyList<Draft>> GetDraftsAsync(string accountId, CancellationToken cancellationToken);
+
+    Task SaveDraftAsync(Draft draft, CancellationToken cancellationToken);
+
+    Task DeleteDraftAsync(Guid id, CancellationToken cancellationToken);
 }
 
 public interface IOperationRepository
 {
     /// <summary>Changes the stored message at once, marks it pending and queues the change, in one step.</summary>
     Task<MessageSummary> QueueMessageChangeAsync(long messageId, OperationKind kind, long? targetFolderId, CancellationToken cancellationToken);
+
+    Task QueueSendAsync(Guid draftId, CancellationToken cancellationToken);
 
     /// <summary>Waiting operations in the order they were made; conflicts are left out.</summary>
     Task<IReadOnlyList<PendingOperation>> GetQueueAsync(CancellationToken cancellationToken);

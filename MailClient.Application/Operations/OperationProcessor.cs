@@ -13,12 +13,16 @@ public sealed class OperationProcessor
     private readonly IOperationRepository _operations;
     private readonly IFolderRepository _folders;
     private readonly IAccountRepository _accounts;
+    private readonly IDraftRepository _drafts;
     private readonly IMailConnectionFactory _connections;
+    private readonly IMailSender _sender;
     private readonly RetryPolicy _retry;
 
     public OperationProcessor(IOperationRepository operations, IFolderRepository folders, IAccountRepository accounts,
-        IMailConnectionFactory connections, RetryPolicy retry)
+        IDraftRepository drafts, IMailConnectionFactory connections, IMailSender sender, RetryPolicy retry)
     {
+        _drafts = drafts;
+        _sender = sender;
         _operations = operations;
         _folders = folders;
         _accounts = accounts;
@@ -28,25 +32,64 @@ public sealed class OperationProcessor
 
     /// <summary>
     /// Each operation is retried through the policy. A transient failure (no connection) ends the pass
-    /// and leaves it and the rest queued in order; a change the server refuses becomes a conflict.
+    /// and leaves it and the rest queued in order, a draft with its last error. A change the server
+    /// refuses becomes a conflict; a message it refuses is Failed with the reason and leaves the queue.
     /// </summary>
     public async Task ProcessAsync(CancellationToken cancellationToken)
     {
         var accounts = await _accounts.GetAccountsAsync(cancellationToken);
         foreach (var operation in await _operations.GetQueueAsync(cancellationToken))
         {
+            var draft = operation.DraftId is { } id ? await _drafts.GetDraftAsync(id, cancellationToken) : null;
             try
             {
-                var movedUid = await _retry.ExecuteAsync(ct => ApplyAsync(operation, accounts, ct), cancellationToken);
+                var movedUid = draft is not null
+                    ? await SendAsync(draft, accounts, cancellationToken)
+                    : operation.Kind == OperationKind.Send ? null
+                    : await _retry.ExecuteAsync(ct => ApplyAsync(operation, accounts, ct), cancellationToken);
                 await _operations.CompleteAsync(operation, movedUid, cancellationToken);
             }
             catch (Exception e) when (e is not OperationCanceledException)
             {
-                if (RetryPolicy.IsTransient(e))
+                var transient = RetryPolicy.IsTransient(e);
+                var error = ErrorClassifier.ToUserError(e).Message;
+                if (draft is not null)
+                    await _drafts.SaveDraftAsync(draft with { State = transient ? DraftState.Queued : DraftState.Failed, LastError = error }, cancellationToken);
+                if (transient)
                     return;
-                await _operations.MarkConflictAsync(operation, ErrorClassifier.ToUserError(e).Message, cancellationToken);
+                if (draft is not null)
+                    await _operations.CompleteAsync(operation, null, cancellationToken);
+                else
+                    await _operations.MarkConflictAsync(operation, error, cancellationToken);
             }
         }
+    }
+
+    /// <summary>
+    /// Only the SMTP send is retried, so a message is never sent twice. A copy goes to the server's Sent
+    /// folder (Gmail files it itself), then the local draft is removed.
+    /// </summary>
+    private async Task<uint?> SendAsync(Draft draft, IReadOnlyList<Account> accounts, CancellationToken cancellationToken)
+    {
+        await _drafts.SaveDraftAsync(draft with { State = DraftState.Sending }, cancellationToken);
+        var account = accounts.First(a => a.Id == draft.AccountId);
+        var message = await _retry.ExecuteAsync(ct => _sender.SendAsync(account, draft, ct), cancellationToken);
+        await _drafts.DeleteDraftAsync(draft.Id, cancellationToken);
+        var sent = (await _folders.GetFoldersAsync(account.Id, cancellationToken)).FirstOrDefault(f => f.Role == FolderRole.Sent);
+        if (sent is not null && account.Provider != ProviderKind.Gmail)
+        {
+            try
+            {
+                using var client = await _connections.ConnectImapAsync(account, cancellationToken);
+                await (await client.GetFolderAsync(sent.FullName, cancellationToken)).AppendAsync(message, MessageFlags.Seen, cancellationToken);
+                await client.DisconnectAsync(true, cancellationToken);
+            }
+            catch (Exception e) when (e is not OperationCanceledException)
+            {
+                // The message is already sent; the next sync shows the Sent folder as the server keeps it.
+            }
+        }
+        return null;
     }
 
     private async Task<uint?> ApplyAsync(PendingOperation operation, IReadOnlyList<Account> accounts, CancellationToken cancellationToken)

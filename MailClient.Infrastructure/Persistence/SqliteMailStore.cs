@@ -5,7 +5,7 @@ using Microsoft.Data.Sqlite;
 
 namespace MailClient.Infrastructure.Persistence;
 
-public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMessageRepository, IOperationRepository
+public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMessageRepository, IDraftRepository, IOperationRepository
 {
     private readonly SqliteDatabase _database;
 
@@ -156,6 +156,40 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
             """, cancellationToken, ("$kind", (int)kind), ("$id", messageId), ("$target", targetFolderId));
         return (await GetMessageAsync(messageId, cancellationToken))!;
     }
+
+    public Task QueueSendAsync(Guid draftId, CancellationToken cancellationToken) =>
+        ExecuteAsync("INSERT INTO operations (kind, draft_id) VALUES ($kind, $draft)", cancellationToken,
+            ("$kind", (int)OperationKind.Send), ("$draft", draftId.ToString()));
+
+    public async Task<Draft?> GetDraftAsync(Guid id, CancellationToken cancellationToken) =>
+        (await QueryAsync("SELECT * FROM drafts WHERE id = $id", ReadDraft, cancellationToken, ("$id", id.ToString()))).SingleOrDefault();
+
+    public async Task<IReadOnlyList<Draft>> GetDraftsAsync(string accountId, CancellationToken cancellationToken) =>
+        await QueryAsync("SELECT * FROM drafts WHERE account_id = $account ORDER BY updated DESC", ReadDraft, cancellationToken, ("$account", accountId));
+
+    public Task SaveDraftAsync(Draft draft, CancellationToken cancellationToken) =>
+        ExecuteAsync("INSERT OR REPLACE INTO drafts VALUES ($id, $account, $to, $cc, $bcc, $subject, $body, $state, $error, $inReplyTo, $refs, $updated)",
+            cancellationToken, ("$id", draft.Id.ToString()), ("$account", draft.AccountId), ("$to", draft.To), ("$cc", draft.Cc), ("$bcc", draft.Bcc),
+            ("$subject", draft.Subject), ("$body", draft.BodyText), ("$state", (int)draft.State), ("$error", draft.LastError),
+            ("$inReplyTo", draft.InReplyTo), ("$refs", draft.References), ("$updated", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
+
+    public Task DeleteDraftAsync(Guid id, CancellationToken cancellationToken) =>
+        ExecuteAsync("DELETE FROM drafts WHERE id = $id", cancellationToken, ("$id", id.ToString()));
+
+    private static Draft ReadDraft(SqliteDataReader r) => new()
+    {
+        Id = Guid.Parse(r.GetString(0)),
+        AccountId = r.GetString(1),
+        To = r.GetString(2),
+        Cc = r.GetString(3),
+        Bcc = r.GetString(4),
+        Subject = r.GetString(5),
+        BodyText = r.GetString(6),
+        State = (DraftState)r.GetInt32(7),
+        LastError = r.IsDBNull(8) ? null : r.GetString(8),
+        InReplyTo = r.IsDBNull(9) ? null : r.GetString(9),
+        References = r.IsDBNull(10) ? null : r.GetString(10),
+    };
 
     public async Task<IReadOnlyList<PendingOperation>> GetQueueAsync(CancellationToken cancellationToken) =>
         await QueryAsync("SELECT id, kind, message_id, folder_id, uid, target_folder_id, draft_id FROM operations WHERE conflict = 0 ORDER BY id",

@@ -1,4 +1,3 @@
-using MailClient.Application.Operations;
 using MailClient.Domain.Model;
 using MailClient.Presentation.ViewModels;
 
@@ -24,7 +23,8 @@ public class ComposeTests
 
     private static ComposeViewModel Open(ComposeRequest request)
     {
-        var vm = new ComposeViewModel(new SendService(), null!, _ => Task.CompletedTask);
+        using var app = new TestApp();
+        var vm = app.Get<ComposeViewModel>();
         vm.Initialize([Me], request, null);
         return vm;
     }

@@ -86,6 +86,11 @@ public sealed class TestApp : IDisposable
         services.AddSingleton<INetworkStatus, NetworkStatus>();
         services.AddSingleton<SyncService>();
         services.AddSingleton<IOperationRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
+        services.AddSingleton<IDraftRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
+        services.AddSingleton<IMailSender, MailKitSender>();
+        services.AddSingleton<SendService>();
+        services.AddTransient(sp => new ComposeViewModel(sp.GetRequiredService<SendService>(), sp.GetRequiredService<IDraftRepository>(),
+            ct => sp.GetRequiredService<ShellViewModel>().ProcessQueueAsync(ct)));
         services.AddSingleton(sp => sp.GetRequiredService<ISettingsStore>().Current.ToLimits());
         services.AddSingleton<OperationProcessor>();
         services.AddSingleton<MessageActionService>();

@@ -22,6 +22,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     private readonly SyncService _sync;
     private readonly OperationProcessor _processor;
     private readonly IOperationRepository _operations;
+    private readonly IDraftRepository _drafts;
     private readonly IInboxWatcher _watcher;
     private readonly INetworkStatus _network;
     private readonly INewMailNotifier _notifier;
@@ -51,13 +52,15 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     [ObservableProperty] private UserFacingError? _banner;
     [ObservableProperty] private bool _showNoAccounts;
     [ObservableProperty] private int _conflictCount;
+    [ObservableProperty] private bool _isShowingDrafts;
 
     public ShellViewModel(IAccountRepository accounts, IFolderRepository folders, IMessageRepository messages, SyncService sync,
-        OperationProcessor processor, IOperationRepository operations, IInboxWatcher watcher, INetworkStatus network,
+        OperationProcessor processor, IOperationRepository operations, IDraftRepository drafts, IInboxWatcher watcher, INetworkStatus network,
         INewMailNotifier notifier, IUiDispatcher dispatcher, ISettingsStore settings, TimeProvider time, MessageReaderViewModel reader)
     {
         _processor = processor;
         _operations = operations;
+        _drafts = drafts;
         Reader = reader;
         reader.ComposeRequested += (_, request) => ComposeRequested?.Invoke(this, request);
         reader.MessageChanged += async (_, _) =>
@@ -81,6 +84,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     public MessageReaderViewModel Reader { get; }
     public ObservableCollection<AccountNodeViewModel> Accounts { get; } = [];
     public ObservableCollection<MessageItemViewModel> Messages { get; } = [];
+    public ObservableCollection<DraftItemViewModel> LocalDrafts { get; } = [];
     public bool IsSearchActive => !string.IsNullOrWhiteSpace(SearchQuery);
     public string ConnectionText => IsOnline ? "Połączono" : "Offline – brak połączenia z serwerem";
 
@@ -125,6 +129,9 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
 
     [RelayCommand]
     private void AddAccount() => AddAccountRequested?.Invoke(this, EventArgs.Empty);
+
+    [RelayCommand]
+    private void OpenDraft(DraftItemViewModel item) => ComposeRequested?.Invoke(this, new(ComposeMode.EditDraft, null, item.Draft));
 
     [RelayCommand]
     private Task LoadMoreAsync() => LoadAsync(true);
@@ -293,6 +300,11 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
         }
         try
         {
+            IsShowingDrafts = folder.Folder.Role == FolderRole.Drafts;
+            LocalDrafts.Clear();
+            if (IsShowingDrafts)
+                foreach (var draft in await _drafts.GetDraftsAsync(folder.Folder.AccountId, CancellationToken.None))
+                    LocalDrafts.Add(new DraftItemViewModel(draft));
             var count = more ? Messages.Count + PageSize : Math.Max(PageSize, Messages.Count);
             var search = IsSearchActive ? SearchQuery.Trim() : null;
             var page = await _messages.GetMessagesAsync(folder.Folder.Id, search, 0, count + 1, CancellationToken.None);
