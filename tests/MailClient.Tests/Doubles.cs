@@ -16,7 +16,14 @@ public sealed class DialogService : IDialogService
         return Task.FromResult(Confirm);
     }
 
-    public Task<TranslationConsent?> RequestTranslationConsentAsync(TranslationConsentRequest request) => throw new NotSupportedException();
+    public TranslationConsent? Consent { get; set; }
+    public int ConsentAsked { get; private set; }
+
+    public Task<TranslationConsent?> RequestTranslationConsentAsync(TranslationConsentRequest request)
+    {
+        ConsentAsked++;
+        return Task.FromResult(Consent);
+    }
 
     public Task ShowErrorAsync(UserFacingError problem)
     {

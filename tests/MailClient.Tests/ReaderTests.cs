@@ -11,7 +11,7 @@ namespace MailClient.Tests;
 [Collection("mail")]
 public class ReaderTests(MailServer server)
 {
-    private static async Task<ShellViewModel> OpenMailboxAsync(TestApp app, string user)
+    public static async Task<ShellViewModel> OpenMailboxAsync(TestApp app, string user)
     {
         await app.AddAccountAsync(user);
         var shell = app.Get<ShellViewModel>();
@@ -20,7 +20,7 @@ public class ReaderTests(MailServer server)
         return shell;
     }
 
-    private static async Task<MessageReaderViewModel> SelectAsync(ShellViewModel shell, int index)
+    public static async Task<MessageReaderViewModel> SelectAsync(ShellViewModel shell, int index)
     {
         shell.SelectedMessage = shell.Messages[index];
         shell.Reader.Open(shell.SelectedMessage.Summary);

@@ -51,7 +51,7 @@ public class SendTests(MailServer server)
         Assert.True(closed);
         Assert.Equal("Wysłano.", vm.StatusText);
         foreach (var user in new[] { "gosia", "henryk" })
-            Assert.Equal("Treść: Zaproszenie", (await ReceivedAsync(user, "Zaproszenie"))?.TextBody.Trim());
+            Assert.Equal("Treść: Zaproszenie", (await ReceivedAsync(user, "Zaproszenie"))?.TextBody?.Trim());
         Assert.NotNull(await ReceivedAsync("anna", "Zaproszenie", "Sent"));
         Assert.Null(await app.Get<IDraftRepository>().GetDraftAsync(vm.DraftId, default));
     }

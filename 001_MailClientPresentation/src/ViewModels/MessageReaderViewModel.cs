@@ -9,6 +9,7 @@ using MailClient.Application.Html;
 using MailClient.Application.Operations;
 using MailClient.Application.Settings;
 using MailClient.Application.Sync;
+using MailClient.Application.Translation;
 using MailClient.Domain.Model;
 using MailClient.Presentation.Services;
 
@@ -23,6 +24,7 @@ public sealed partial class MessageReaderViewModel : ObservableObject
     private readonly IFolderRepository _folders;
     private readonly ISettingsStore _settings;
     private readonly IDialogService _dialogs;
+    private readonly TranslationService _translation;
     private MessageSummary? _summary;
     private MessageDetail? _detail;
     private int _version;
@@ -41,10 +43,18 @@ public sealed partial class MessageReaderViewModel : ObservableObject
     [ObservableProperty] private bool _isFlagged;
     [ObservableProperty] private bool _isRead;
     [ObservableProperty] private bool _isInTrash;
+    [ObservableProperty] private bool _isTranslationVisible;
+    [ObservableProperty] private TranslationState _translationState;
+    [ObservableProperty] private bool _isDemoTranslation;
+    [ObservableProperty] private string _translationInfo = string.Empty;
+    [ObservableProperty] private string? _translatedSubject;
+    [ObservableProperty] private string _translatedBody = string.Empty;
+    [ObservableProperty] private string? _translatedHtml;
 
     public MessageReaderViewModel(SyncService sync, MessageActionService actions, AttachmentService attachments,
-        IFolderRepository folders, ISettingsStore settings, IDialogService dialogs)
+        IFolderRepository folders, ISettingsStore settings, IDialogService dialogs, TranslationService translation)
     {
+        _translation = translation;
         _sync = sync;
         _actions = actions;
         _attachments = attachments;
@@ -72,6 +82,7 @@ public sealed partial class MessageReaderViewModel : ObservableObject
         _version++;
         (_summary, _detail) = (null, null);
         HasMessage = false;
+        HideTranslation();
         Attachments.Clear();
         (State, StateMessage) = (ViewState.Idle, "Wybierz wiadomość, aby ją przeczytać.");
     }
@@ -82,6 +93,7 @@ public sealed partial class MessageReaderViewModel : ObservableObject
         var version = ++_version;
         (_summary, _detail) = (message, null);
         HasMessage = true;
+        HideTranslation();
         Attachments.Clear();
         Subject = string.IsNullOrWhiteSpace(message.Subject) ? "(bez tematu)" : message.Subject;
         SenderText = message.From?.ToString() ?? "(nieznany nadawca)";
@@ -129,6 +141,71 @@ public sealed partial class MessageReaderViewModel : ObservableObject
     {
         if (_detail is not null)
             Render(false);
+    }
+
+    /// <summary>
+    /// Consent is asked by the service only for a provider that sends the text out; an unanswered
+    /// request leaves the state AwaitingConsent, a refused one Cancelled.
+    /// </summary>
+    [RelayCommand(IncludeCancelCommand = true)]
+    private async Task TranslateAsync(CancellationToken cancellationToken)
+    {
+        if (_detail is not { } detail)
+            return;
+        var version = _version;
+        IsTranslationVisible = true;
+        (TranslatedSubject, TranslatedBody, TranslatedHtml, IsDemoTranslation) = (null, string.Empty, null, false);
+        (TranslationState, TranslationInfo) = (TranslationState.Translating, "Tłumaczenie na język polski…");
+        try
+        {
+            var outcome = await _translation.TranslateAsync(detail, async request =>
+            {
+                (TranslationState, TranslationInfo) = (TranslationState.AwaitingConsent,
+                    $"Treść wiadomości ({request.CharacterCount} znaków) zostanie wysłana do usługi {request.ServiceName}.");
+                var consent = await _dialogs.RequestTranslationConsentAsync(request);
+                if (consent == TranslationConsent.Granted)
+                    (TranslationState, TranslationInfo) = (TranslationState.Translating, "Tłumaczenie na język polski…");
+                return consent;
+            }, cancellationToken);
+            if (version != _version)
+                return;
+            switch (outcome.Kind)
+            {
+                case TranslationOutcomeKind.NotConfigured:
+                    (TranslationState, TranslationInfo) = (TranslationState.NotConfigured, outcome.Info!);
+                    break;
+                case TranslationOutcomeKind.Declined:
+                    (TranslationState, TranslationInfo) = (TranslationState.Cancelled, "Bez zgody treść nie została wysłana.");
+                    break;
+                case TranslationOutcomeKind.Unanswered:
+                    TranslationInfo = "Nie udzielono zgody – treść nie została wysłana.";
+                    break;
+                default:
+                    (TranslatedSubject, TranslatedBody, IsDemoTranslation) = (outcome.Subject, outcome.Body!, outcome.IsDemo);
+                    TranslatedHtml = $"<h1>{WebUtility.HtmlEncode(outcome.Subject)}</h1><pre style=\"white-space: pre-wrap\">{WebUtility.HtmlEncode(outcome.Body)}</pre>";
+                    (TranslationState, TranslationInfo) = (TranslationState.Completed, outcome.IsDemo
+                        ? "Tryb demonstracyjny pokazuje tekst oryginalny, bez tłumaczenia."
+                        : "Przetłumaczono automatycznie – tekst może zawierać błędy.");
+                    break;
+            }
+        }
+        catch (OperationCanceledException) when (version == _version)
+        {
+            (TranslationState, TranslationInfo) = (TranslationState.Cancelled, "Tłumaczenie anulowano.");
+        }
+        catch (Exception e) when (version == _version)
+        {
+            var error = ErrorClassifier.ToUserError(e);
+            (TranslationState, TranslationInfo) = (TranslationState.Failed, $"{error.Message} {error.Remedy}");
+        }
+    }
+
+    [RelayCommand]
+    private void HideTranslation()
+    {
+        TranslateCancelCommand.Execute(null);
+        IsTranslationVisible = false;
+        (TranslationState, TranslatedSubject, TranslatedBody, TranslatedHtml) = (TranslationState.Idle, null, string.Empty, null);
     }
 
     [RelayCommand]
