@@ -206,7 +206,7 @@ public sealed partial class App : Microsoft.UI.Xaml.Application, IDisposable
     }
 
     /// <summary>
-    /// Zapisuje techniczną diagnostykę (do %LOCALAPPDATA%\PocztaCalderex) przydatną
+    /// Zapisuje techniczną diagnostykę (do %LOCALAPPDATA%\PelleVia) przydatną
     /// przy zgłoszeniach. Nie zawiera danych użytkownika/skrzynki.
     /// </summary>
     private void WriteDiagnostics(Exception exception)

@@ -1,14 +1,19 @@
 using System.ComponentModel;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Web.WebView2.Core;
-using MailClient.App.Ui;
+using M = MailClient.App.Ui;
+using MailClient.Application.Errors;
+using MailClient.Application.Settings;
+using MailClient.App.Services;
 using MailClient.App.Views;
+using MailClient.Infrastructure.Persistence;
 using MailClient.Presentation.Services;
 using MailClient.Presentation.ViewModels;
 using WinRT.Interop;
@@ -22,21 +27,55 @@ public sealed partial class MainWindow : Window
     /// can be unhooked before the new one is hooked.
     /// </summary>
     private MessageReaderViewModel? _boundReader;
+    private readonly IServiceProvider _services;
+    private ComposeWindow? _composeWindow;
+    private SettingsWindow? _settingsWindow;
+    private AddAccountWindow? _addAccountWindow;
+    private string? _shownHtml;
+    private bool _exiting;
 
-    public MainWindow(MainWindowViewModel viewModel, ComposeWindow composeWindow, SettingsWindow settingsWindow, AddAccountWindow addAccountWindow)
+    /// <summary>A failed database start arrives as initError and is shown in the banner.</summary>
+    public MainWindow(IServiceProvider services, DatabaseInitResult? init, UserFacingError? initError)
     {
         InitializeComponent();
-        ViewModel = viewModel;
+        _services = services;
+        ViewModel = services.GetRequiredService<ShellViewModel>();
+        ViewModel.Banner = initError;
         NotificationService.Instance.AttachMainWindowViewModel(ViewModel);
         InitializeBindings();
-        _composeWindow = composeWindow;
-        // Each child window clears its own field once closed, so later Activate or Close calls
-        // skip a window that is already gone.
-        composeWindow.Closed += (_, _) => _composeWindow = null;
-        _settingsWindow = settingsWindow;
-        settingsWindow.Closed += (_, _) => _settingsWindow = null;
-        _addAccountWindow = addAccountWindow;
-        addAccountWindow.Closed += (_, _) => _addAccountWindow = null;
+        ViewModel.ComposeRequested += (_, request) => OpenCompose(request);
+        ViewModel.AddAccountRequested += (_, _) => OpenAddAccount();
+        ViewModel.Reader.PreviewRequested += async (_, preview) =>
+            await AttachmentPreviewDialog.ShowAsync(preview, Content.XamlRoot, RootGrid.ActualTheme);
+        MessageList.ContainerContentChanging += (sender, e) =>
+        {
+            if (e.ItemIndex >= ViewModel.Messages.Count - 5)
+                OnFolderListNearBottom(sender, EventArgs.Empty);
+        };
+        // Links clicked in a message open in the default browser, never inside the reader.
+        var links = services.GetRequiredService<ILinkLauncher>();
+        WebViewReader.NavigationStarting += (sender, e) =>
+        {
+            if (e.Uri.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+            {
+                e.Cancel = true;
+                _ = links.OpenAsync(new Uri(e.Uri));
+            }
+        };
+        var dialogs = services.GetRequiredService<DialogService>();
+        Activated += (_, _) => dialogs.Owner = this;
+        var settings = services.GetRequiredService<ISettingsStore>();
+        RootGrid.RequestedTheme = (ElementTheme)settings.Current.Theme;
+        settings.Changed += (_, s) => RootGrid.RequestedTheme = (ElementTheme)s.Theme;
+        // With "keep running in background" closing only hides the window; the tray's Exit ends the app.
+        AppWindow.Closing += (_, e) =>
+        {
+            if (!_exiting && settings.Current.KeepRunningInBackground)
+            {
+                e.Cancel = true;
+                AppWindow.Hide();
+            }
+        };
 
         // The content draws into the title bar area, so the XAML has to supply the drag region and
         // caption spacing.
@@ -53,6 +92,82 @@ public sealed partial class MainWindow : Window
         Activated += OnActivated;
         this.Closed += OnClosed;
     }
+
+    public ShellViewModel ViewModel { get; }
+
+    public MessageReaderViewModel Reader => ViewModel.Reader;
+
+    /// <summary>Initialises the view model and starts sync, also when the window stays hidden.</summary>
+    public Task StartAsync() => ViewModel.InitializeAsync();
+
+    public async Task OpenFromNotificationAsync(long? folderId, long? messageId)
+    {
+        ShowAndActivate();
+        await ViewModel.OpenMessageAsync(folderId, messageId);
+    }
+
+    public void ShowAndActivate()
+    {
+        AppWindow.Show();
+        Activate();
+    }
+
+    public void ExitApplication()
+    {
+        _exiting = true;
+        Close();
+        Microsoft.UI.Xaml.Application.Current.Exit();
+    }
+
+    public void ShowFatalError(UserFacingError error)
+    {
+        ViewModel.Banner = error;
+        ShowAndActivate();
+    }
+
+    private void OpenCompose(ComposeRequest request)
+    {
+        var composeWindow = new ComposeWindow(_services.GetRequiredService<ComposeViewModel>(),
+            ViewModel.Accounts.Select(a => a.Account).ToList(), request, ViewModel.SelectedFolder?.Owner.Account);
+        _composeWindow = composeWindow;
+        // Each child window clears its own field once closed, so later Activate or Close calls
+        // skip a window that is already gone.
+        composeWindow.Closed += (_, _) => _composeWindow = null;
+        composeWindow.Activate();
+    }
+
+    private void OnSettingsClicked(object sender, RoutedEventArgs e)
+    {
+        if (_settingsWindow is null)
+        {
+            var settingsWindow = new SettingsWindow(_services.GetRequiredService<SettingsViewModel>());
+            _settingsWindow = settingsWindow;
+            settingsWindow.Closed += (_, _) => _settingsWindow = null;
+        }
+        _settingsWindow.Activate();
+    }
+
+    private void OpenAddAccount()
+    {
+        if (_addAccountWindow is null)
+        {
+            var addAccountWindow = new AddAccountWindow(_services.GetRequiredService<AddAccountViewModel>());
+            _addAccountWindow = addAccountWindow;
+            addAccountWindow.Closed += (_, _) => _addAccountWindow = null;
+            addAccountWindow.ViewModel.AccountAdded += (_, _) => ViewModel.SyncNowCommand.Execute(null);
+        }
+        _addAccountWindow.Activate();
+    }
+
+    private void OnFolderClicked(object sender, ItemClickEventArgs e) => ViewModel.SelectedFolder = (FolderNodeViewModel)e.ClickedItem;
+
+    private void OnDraftClicked(object sender, ItemClickEventArgs e) => ViewModel.OpenDraftCommand.Execute(e.ClickedItem);
+
+    private void OnPreviewAttachment(object sender, RoutedEventArgs e) =>
+        Reader.PreviewAttachmentCommand.Execute(((FrameworkElement)sender).DataContext);
+
+    private void OnSaveAttachment(object sender, RoutedEventArgs e) =>
+        Reader.SaveAttachmentCommand.Execute(((FrameworkElement)sender).DataContext);
 
     private void InitializeBindings()
     {
@@ -104,6 +219,7 @@ public sealed partial class MainWindow : Window
         }
 
         MessageList.ItemsSource = ViewModel.Messages;
+        MessageList.SelectedItem = ViewModel.SelectedMessage;
         ListLoadingRing.Visibility = M.State(ViewModel.ListState, ViewState.Loading);
         ListErrorPanel.Visibility = M.State(ViewModel.ListState, ViewState.Error);
         ListEmptyPanel.Visibility = M.State(ViewModel.ListState, ViewState.Empty);
@@ -152,6 +268,11 @@ public sealed partial class MainWindow : Window
         WebViewReader.Visibility = M.Collapsed(reader.ShowPlainText);
         PlainTextScroll.Visibility = M.Visible(reader.ShowPlainText);
         PlainTextBlock.Text = reader.PlainText;
+        if (!ReferenceEquals(_shownHtml, reader.BodyHtml))
+        {
+            _shownHtml = reader.BodyHtml;
+            WebViewReader.NavigateToString(reader.BodyHtml ?? "<html><body></body></html>");
+        }
 
         TranslationBar.CloseButtonCommand = reader.HideTranslationCommand;
         TranslationBar.Title = M.TranslationTitle(reader.TranslationState, reader.IsDemoTranslation);
@@ -159,7 +280,7 @@ public sealed partial class MainWindow : Window
         TranslationBar.Message = reader.TranslationInfo;
         TranslationProgress.Visibility = M.Translation(reader.TranslationState, TranslationState.Translating);
         TranslateCancelButton.Visibility = M.Translation(reader.TranslationState, TranslationState.Translating);
-        TranslatedContent.Visibility = M.Translation(reader.TranslationState, TranslationState.Translated);
+        TranslatedContent.Visibility = M.Translation(reader.TranslationState, TranslationState.Completed);
         TranslatedSubjectText.Text = reader.TranslatedSubject;
         TranslatedBodyText.Text = reader.TranslatedBody;
         TranslateCancelButton.Command = reader.TranslateCancelCommand;
@@ -269,6 +390,7 @@ public sealed partial class MainWindow : Window
 
     private void OnMessageSelected(object sender, SelectionChangedEventArgs e)
     {
+        ViewModel.SelectedMessage = MessageList.SelectedItem as MessageItemViewModel;
         // A null selection clears the reader instead of opening anything.
         if (ViewModel.SelectedMessage is null)
         {
@@ -276,7 +398,7 @@ public sealed partial class MainWindow : Window
             return;
         }
 
-        ViewModel.Reader.Open(ViewModel.SelectedMessage.Message);
+        ViewModel.Reader.Open(ViewModel.SelectedMessage.Summary);
         // Scrolls the reader back to the top for each newly opened message.
         ReaderScroll.ChangeView(null, 0, null, disableAnimation: true);
         // Loads an empty page with a transparent background. Its NavigationCompleted then triggers

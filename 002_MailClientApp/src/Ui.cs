@@ -29,6 +29,10 @@ namespace MailClient.App
         public static Visibility State(ViewState state, string names) =>
             names.Split(',').Contains(state.ToString(), StringComparer.Ordinal) ? Visibility.Visible : Visibility.Collapsed;
 
+        public static Visibility State(ViewState state, ViewState shown) => Visible(state == shown);
+
+        public static Visibility Translation(TranslationState state, TranslationState shown) => Visible(state == shown);
+
         /// <summary>
         /// This uses the same matching rule as State: a comma list with no spaces, compared
         /// case-sensitively against the TranslationState name.
@@ -76,9 +80,9 @@ namespace MailClient.App
         {
             return state switch
             {
-                TranslationState.Succeeded => isDemo ? "Tryb demonstracyjny – to nie jest tłumaczenie" : "Tłumaczenie na język polski",
+                TranslationState.Completed => isDemo ? "Tryb demonstracyjny – to nie jest tłumaczenie" : "Tłumaczenie na język polski",
                 TranslationState.NotConfigured => "Tłumaczenie nie jest skonfigurowane",
-                TranslationState.InProgress => "Tłumaczenie…",
+                TranslationState.Translating => "Tłumaczenie…",
                 TranslationState.AwaitingConsent => "Oczekiwanie na zgodę",
                 TranslationState.Cancelled => "Anulowano",
                 TranslationState.Failed => "Nie udało się przetłumaczyć",
@@ -87,14 +91,14 @@ namespace MailClient.App
         }
 
         /// <summary>
-        /// A demo success shows as a warning, not a success. Unlisted states, such as InProgress,
+        /// A demo success shows as a warning, not a success. Unlisted states, such as Translating,
         /// fall back to Informational.
         /// </summary>
         public static InfoBarSeverity TranslationSeverity(TranslationState state, bool isDemo)
         {
             return state switch
             {
-                TranslationState.Succeeded => isDemo ? InfoBarSeverity.Warning : InfoBarSeverity.Success,
+                TranslationState.Completed => isDemo ? InfoBarSeverity.Warning : InfoBarSeverity.Success,
                 TranslationState.Failed => InfoBarSeverity.Error,
                 TranslationState.NotConfigured => InfoBarSeverity.Warning,
                 _ => InfoBarSeverity.Informational

@@ -57,3 +57,8 @@ public sealed class UiDispatcher : IUiDispatcher
 {
     public void Post(Action action) => action();
 }
+
+public sealed class LinkLauncher : ILinkLauncher
+{
+    public Task OpenAsync(Uri uri) => Task.CompletedTask;
+}

@@ -1,22 +1,6 @@
-using MailClient.Application.Abstractions;
-using MailClient.Application.Accounts;
-using MailClient.Application.Attachments;
-using MailClient.Application.Operations;
-using MailClient.Application.Resilience;
-using MailClient.Application.Sync;
-using MailClient.Application.Translation;
-using MailClient.Application.Settings;
 using MailClient.Domain.Model;
 using MailClient.Infrastructure;
-using MailClient.Infrastructure.Mail;
-using MailClient.Infrastructure.OAuth;
 using MailClient.Infrastructure.Persistence;
-using MailClient.Infrastructure.Platform;
-using MailClient.Infrastructure.Security;
-using MailClient.Infrastructure.Settings;
-using MailClient.Infrastructure.Translation;
-using MailClient.Presentation.Services;
-using MailClient.Presentation.ViewModels;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -31,7 +15,7 @@ public sealed class TestApp : IDisposable
     {
         Paths = new AppPaths(Path.Combine(Path.GetTempPath(), "mailclient-" + Guid.NewGuid().ToString("N")));
         Paths.EnsureCreated();
-        _services = new(Build);
+        _services = new(() => App.Services.AppHost.Build(Paths));
     }
 
     public AppPaths Paths { get; }
@@ -61,58 +45,6 @@ public sealed class TestApp : IDisposable
         await using var command = connection.CreateCommand();
         command.CommandText = sql;
         return await command.ExecuteScalarAsync();
-    }
-
-    private IServiceProvider Build()
-    {
-        var services = new ServiceCollection();
-        services.AddSingleton(Paths);
-        services.AddSingleton(TimeProvider.System);
-        services.AddSingleton<ISettingsStore>(new JsonSettingsStore(Paths.Settings));
-        services.AddSingleton(new SqliteDatabase(Paths.Database));
-        services.AddSingleton<SqliteMailStore>();
-        services.AddSingleton<IAccountRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
-        services.AddSingleton<IFolderRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
-        services.AddSingleton<IMessageRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
-        services.AddSingleton<ISecretStore>(new DpapiSecretStore(Paths.Secrets));
-        services.AddSingleton(OAuthOptions.Load(Paths.OAuthConfig));
-        services.AddSingleton<IOAuthProvider, GoogleOAuthProvider>();
-        services.AddSingleton<IOAuthProvider, MicrosoftOAuthProvider>();
-        services.AddSingleton<MailAuthenticator>();
-        services.AddSingleton<IMailConnectionFactory, MailKitConnectionFactory>();
-        services.AddSingleton<AccountService>();
-        services.AddSingleton(RetryOptions.Default);
-        services.AddSingleton<IJitterSource, RandomJitterSource>();
-        services.AddSingleton<RetryPolicy>();
-        services.AddSingleton<IInboxWatcher, MailKitInboxWatcher>();
-        services.AddSingleton<INetworkStatus, NetworkStatus>();
-        services.AddSingleton<SyncService>();
-        services.AddSingleton<IOperationRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
-        services.AddSingleton<IDraftRepository>(sp => sp.GetRequiredService<SqliteMailStore>());
-        services.AddSingleton<IMailSender, MailKitSender>();
-        services.AddSingleton<SendService>();
-        services.AddTransient(sp => new ComposeViewModel(sp.GetRequiredService<SendService>(), sp.GetRequiredService<IDraftRepository>(),
-            ct => sp.GetRequiredService<ShellViewModel>().ProcessQueueAsync(ct)));
-        services.AddSingleton(sp => sp.GetRequiredService<ISettingsStore>().Current.ToLimits());
-        services.AddSingleton<OperationProcessor>();
-        services.AddSingleton<MessageActionService>();
-        services.AddSingleton<AttachmentService>();
-        services.AddSingleton<MessageReaderViewModel>();
-        services.AddSingleton<DemoTranslationProvider>();
-        services.AddSingleton<AzureTranslatorProvider>();
-        services.AddSingleton<ITranslationProviderResolver, TranslationProviderResolver>();
-        services.AddSingleton<TranslationService>();
-        services.AddSingleton<App.Services.NewMailSoundPlayer>();
-        services.AddSingleton<INewMailNotifier>(sp => sp.GetRequiredService<App.Services.NewMailSoundPlayer>());
-        services.AddSingleton<IUiDispatcher, App.Services.UiDispatcher>();
-        services.AddSingleton<ShellViewModel>();
-        services.AddSingleton(new HttpClient { Timeout = TimeSpan.FromSeconds(30) });
-        services.AddSingleton<App.Services.DialogService>();
-        services.AddSingleton<IDialogService>(sp => sp.GetRequiredService<App.Services.DialogService>());
-        services.AddSingleton<ISecretSettings, SecretSettings>();
-        services.AddTransient<SettingsViewModel>();
-        services.AddTransient<AddAccountViewModel>();
-        return services.BuildServiceProvider();
     }
 
     /// <summary>Adds USER@localhost on the test server through the Add account form.</summary>
