@@ -48,6 +48,10 @@ public class MailboxTests(MailServer server)
         Assert.Equal(shell.SelectedFolder!.Folder.Id, alert.FolderId);
         Assert.Equal(alert.MessageId, shell.Messages[0].Id);
         Assert.Equal(28, shell.SelectedFolder.UnreadCount);
+
+        shell.SelectedFolder = shell.Accounts[1].Folders[0];
+        await shell.OpenMessageAsync(alert.FolderId, alert.MessageId);
+        Assert.Equal((alert.FolderId, alert.MessageId), (shell.SelectedFolder.Folder.Id, shell.SelectedMessage?.Id));
     }
 
     [Fact]

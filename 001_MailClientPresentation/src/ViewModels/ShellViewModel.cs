@@ -58,9 +58,19 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
         OperationProcessor processor, IOperationRepository operations, IDraftRepository drafts, IInboxWatcher watcher, INetworkStatus network,
         INewMailNotifier notifier, IUiDispatcher dispatcher, ISettingsStore settings, TimeProvider time, MessageReaderViewModel reader)
     {
+        _accounts = accounts;
+        _folders = folders;
+        _messages = messages;
+        _sync = sync;
         _processor = processor;
         _operations = operations;
         _drafts = drafts;
+        _watcher = watcher;
+        _network = network;
+        _notifier = notifier;
+        _dispatcher = dispatcher;
+        _settings = settings;
+        _time = time;
         Reader = reader;
         reader.ComposeRequested += (_, request) => ComposeRequested?.Invoke(this, request);
         reader.MessageChanged += async (_, _) =>
@@ -69,16 +79,6 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
             await LoadAsync(false);
             await ProcessQueueAsync(CancellationToken.None);
         };
-        _accounts = accounts;
-        _folders = folders;
-        _messages = messages;
-        _sync = sync;
-        _watcher = watcher;
-        _network = network;
-        _notifier = notifier;
-        _dispatcher = dispatcher;
-        _settings = settings;
-        _time = time;
     }
 
     public MessageReaderViewModel Reader { get; }
