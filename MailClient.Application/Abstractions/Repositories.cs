@@ -27,8 +27,6 @@ public interface IMessageRepository
     /// <summary>Usuwa zapisane treści i załączniki; nagłówki zostają. Zwraca liczbę wiadomości.</summary>
     Task<int> ClearCachedContentAsync(CancellationToken cancellationToken);
 
-    Task<MessageSummary?> GetMessageAsync(long id, CancellationToken cancellationToken);
-
     /// <summary>The stored MIME source of a message, if its content is cached.</summary>
     Task<byte[]?> GetContentAsync(long messageId, CancellationToken cancellationToken);
 

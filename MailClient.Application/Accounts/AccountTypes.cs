@@ -24,8 +24,7 @@ public enum OAuthFailureKind
     Cancelled,
     NotConfigured,
     AccessDenied,
-    ProviderError,
-    MailLoginRejected
+    ProviderError
 }
 
 /// <summary>Czy dostawca logowania ma wszystko, czego potrzebuje; Message mówi, czego brakuje.</summary>
@@ -50,8 +49,6 @@ public static class OAuthMessages
             "Uzupełnij identyfikator klienta (i dla Google klucz tajny w ustawieniach)."),
         OAuthFailureKind.AccessDenied => ($"Nie udzielono dostępu na stronie {serviceName}.",
             "Zaloguj się ponownie i zaakceptuj dostęp do poczty."),
-        OAuthFailureKind.MailLoginRejected => ($"Serwer poczty {serviceName} nie przyjął logowania tokenem.",
-            "Sprawdź, czy dostęp IMAP jest włączony dla tego konta, i spróbuj ponownie."),
         _ => ($"Logowanie w {serviceName} nie powiodło się.", "Spróbuj ponownie za chwilę."),
     };
 }

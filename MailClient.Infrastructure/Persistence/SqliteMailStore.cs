@@ -80,7 +80,7 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
     private const string MessageColumns =
         "id, folder_id, account_id, uid, message_id, subject, from_name, from_address, date, preview, size, is_read, is_flagged, has_attachments, pending";
 
-    public async Task<MessageSummary?> GetMessageAsync(long id, CancellationToken cancellationToken) =>
+    private async Task<MessageSummary?> GetMessageAsync(long id, CancellationToken cancellationToken) =>
         (await QueryAsync($"SELECT {MessageColumns} FROM messages WHERE id = $id", ReadMessage, cancellationToken, ("$id", id))).SingleOrDefault();
 
     public async Task<byte[]?> GetContentAsync(long messageId, CancellationToken cancellationToken) =>
