@@ -56,6 +56,11 @@ public sealed partial class App : Microsoft.UI.Xaml.Application, IDisposable
             _window = new MainWindow(Services, init, initError);
             _window.Closed += (_, _) => Shutdown();
 
+            // Handlers are wired before the window is shown or started, so tray, notification and
+            // activation events that arrive during StartAsync already reach the window. Register()
+            // in it also comes before the activation is read: a notification's arguments need it.
+            SetUpBackgroundServices();
+
             // Uruchomienie z powiadomienia (klik w powiadomienie o nowej poczcie):
             // AppInstance.GetActivatedEventArgs() niesie przekazane argumenty
             // powiadomienia.
@@ -69,9 +74,6 @@ public sealed partial class App : Microsoft.UI.Xaml.Application, IDisposable
             // Uruchomiony z Windows (autostart) → okno nie jest pokazywane od razu.
             bool startedInBackground = launchArgs is null
                 && Environment.GetCommandLineArgs().Contains("--background", StringComparer.OrdinalIgnoreCase);
-            // Handlers are wired before the window is shown or started, so tray, notification and
-            // activation events that arrive during StartAsync already reach the window.
-            SetUpBackgroundServices();
             if (!startedInBackground)
             {
                 _window.Activate();

@@ -97,8 +97,15 @@ public sealed partial class MainWindow : Window
 
     public MessageReaderViewModel Reader => ViewModel.Reader;
 
-    /// <summary>Initialises the view model and starts sync, also when the window stays hidden.</summary>
-    public Task StartAsync() => ViewModel.InitializeAsync();
+    /// <summary>
+    /// Creates the reader's web view core (WebView2 makes none on its own without a Source) and
+    /// initialises the view model and sync, also when the window stays hidden.
+    /// </summary>
+    public async Task StartAsync()
+    {
+        await WebViewReader.EnsureCoreWebView2Async();
+        await ViewModel.InitializeAsync();
+    }
 
     public async Task OpenFromNotificationAsync(long? folderId, long? messageId)
     {
@@ -398,11 +405,13 @@ public sealed partial class MainWindow : Window
             return;
         }
 
+        // Loads an empty page with a transparent background. Its NavigationCompleted then triggers
+        // the translation script above. It comes before Open, whose body (at once when stored)
+        // replaces it.
+        WebViewReader.NavigateToString($"<html><head><style>body {{background-color: transparent;}}</style></head><body></body></html>");
+        _shownHtml = null;
         ViewModel.Reader.Open(ViewModel.SelectedMessage.Summary);
         // Scrolls the reader back to the top for each newly opened message.
         ReaderScroll.ChangeView(null, 0, null, disableAnimation: true);
-        // Loads an empty page with a transparent background. Its NavigationCompleted then triggers
-        // the translation script above.
-        WebViewReader.NavigateToString($"<html><head><style>body {{background-color: transparent;}}</style></head><body></body></html>");
     }
 }
