@@ -33,6 +33,9 @@ public interface IMessageRepository
     /// <summary>Stores the MIME source, then drops the oldest stored contents beyond the cache limit.</summary>
     Task SaveContentAsync(long messageId, byte[] raw, long maxCacheBytes, CancellationToken cancellationToken);
 
+    /// <summary>The folder's messages on the server whose content is not stored, newest first.</summary>
+    Task<IReadOnlyList<MessageSummary>> GetMessagesWithoutContentAsync(long folderId, CancellationToken cancellationToken);
+
     /// <summary>Newest first; a search matches the subject or the sender.</summary>
     Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken);
 

@@ -15,7 +15,7 @@ public sealed record SyncReport(
     IReadOnlyList<(Account Account, MessageSummary Message)> NewMail,
     IReadOnlyList<(Account Account, Exception Error)> Failures);
 
-/// <summary>Pobiera foldery i nagłówki wiadomości wszystkich kont do lokalnej bazy.</summary>
+/// <summary>Pobiera foldery, nagłówki i treści wiadomości wszystkich kont do lokalnej bazy.</summary>
 public sealed class SyncService
 {
     private const MessageSummaryItems HeaderItems = MessageSummaryItems.UniqueId | MessageSummaryItems.Flags
@@ -92,8 +92,30 @@ public sealed class SyncService
             headers.Select(s => ToSummary(s, account)).ToList(),
             all.Select(s => (s.UniqueId.Id, s.Flags!.Value.HasFlag(MessageFlags.Seen), s.Flags.Value.HasFlag(MessageFlags.Flagged))).ToList(),
             cancellationToken);
+        await StoreContentsAsync(remote, folder, cancellationToken);
         await remote.CloseAsync(false, cancellationToken);
         return folder.Role == FolderRole.Inbox && known > 0 ? saved.Where(m => !m.IsRead) : [];
+    }
+
+    /// <summary>
+    /// Stores the contents not stored yet, newest first, so they can be read offline. A message over the
+    /// size limit is skipped; the download stops before the cache limit, so nothing stored here is evicted.
+    /// </summary>
+    private async Task StoreContentsAsync(IMailFolder remote, MailFolder folder, CancellationToken cancellationToken)
+    {
+        var cached = await _messages.GetCacheSizeBytesAsync(cancellationToken);
+        foreach (var message in await _messages.GetMessagesWithoutContentAsync(folder.Id, cancellationToken))
+        {
+            if (message.SizeBytes > _limits.MaxMessageBytes)
+                continue;
+            if (cached + message.SizeBytes > _limits.MaxCacheBytes)
+                return;
+            using var raw = new MemoryStream();
+            using (var stream = await remote.GetStreamAsync(new UniqueId(message.Uid), cancellationToken))
+                await stream.CopyToAsync(raw, cancellationToken);
+            await _messages.SaveContentAsync(message.Id, raw.ToArray(), _limits.MaxCacheBytes, cancellationToken);
+            cached += raw.Length;
+        }
     }
 
     /// <summary>

@@ -93,6 +93,12 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
                 AND (SELECT SUM(length(raw)) FROM contents newer WHERE newer.message_id >= contents.message_id) > $max;
             """, cancellationToken, ("$id", messageId), ("$raw", raw), ("$max", maxCacheBytes));
 
+    public async Task<IReadOnlyList<MessageSummary>> GetMessagesWithoutContentAsync(long folderId, CancellationToken cancellationToken) =>
+        await QueryAsync($"""
+            SELECT {MessageColumns} FROM messages WHERE folder_id = $folder AND uid > 0 AND id NOT IN (SELECT message_id FROM contents)
+            ORDER BY date DESC, id DESC
+            """, ReadMessage, cancellationToken, ("$folder", folderId));
+
     public async Task<IReadOnlyList<MessageSummary>> GetMessagesAsync(long folderId, string? search, int offset, int limit, CancellationToken cancellationToken) =>
         await QueryAsync($"""
             SELECT {MessageColumns} FROM messages WHERE folder_id = $folder

@@ -1,8 +1,10 @@
 using System.Net.Sockets;
+using MailClient.Application.Abstractions;
 using MailClient.Application.Resilience;
 using MailClient.Domain.Model;
 using MailClient.Presentation.Services;
 using MailClient.Presentation.ViewModels;
+using MimeKit;
 
 namespace MailClient.Tests;
 
@@ -55,13 +57,14 @@ public class MailboxTests(MailServer server)
     }
 
     [Fact]
-    public async Task Stopped_server_turns_the_mailbox_offline_with_an_explanation()
+    public async Task Stopped_server_turns_the_mailbox_offline_and_synced_mail_still_reads()
     {
+        var body = new BodyBuilder { TextBody = "Do przeczytania offline" };
+        body.Attachments.Add("plan.txt", "Plan"u8.ToArray());
+        await MailServer.AppendAsync("jan", new MimeMessage([new MailboxAddress("Zenon", "zenon@example.com")],
+            [MailboxAddress.Parse("jan@localhost")], "Offline", body.ToMessageBody()));
         using var app = await new TestApp().StartAsync();
-        await app.AddAccountAsync("ewa");
-        var shell = app.Get<ShellViewModel>();
-        await shell.InitializeAsync();
-        await TestApp.Until(() => !shell.IsSyncing);
+        var shell = await ReaderTests.OpenMailboxAsync(app, "jan");
         Assert.True(shell.IsOnline);
         server.Stop();
         try
@@ -70,6 +73,9 @@ public class MailboxTests(MailServer server)
             Assert.False(shell.IsOnline);
             Assert.Equal("Offline – brak połączenia z serwerem", shell.ConnectionText);
             Assert.Equal("Brak połączenia", shell.Banner?.Title);
+            var reader = await ReaderTests.SelectAsync(shell, 0);
+            Assert.Equal((ViewState.Ready, "Do przeczytania offline"), (reader.State, reader.PlainText.Trim()));
+            Assert.Equal(["plan.txt"], reader.Attachments.Select(a => a.FileName));
             shell.SelectedFolder = shell.Accounts[0].Folders.First(f => f.Folder.Role == FolderRole.Sent);
             await TestApp.Until(() => shell.ListState == ViewState.Offline);
         }
@@ -80,6 +86,11 @@ public class MailboxTests(MailServer server)
         await shell.SyncNowCommand.ExecuteAsync(null);
         Assert.True(shell.IsOnline);
         Assert.Null(shell.Banner);
+
+        await app.Get<SettingsViewModel>().ClearCacheCommand.ExecuteAsync(null);
+        Assert.Equal(0, await app.Get<IMessageRepository>().GetCacheSizeBytesAsync(default));
+        await shell.SyncNowCommand.ExecuteAsync(null);
+        Assert.True(await app.Get<IMessageRepository>().GetCacheSizeBytesAsync(default) > 0);
     }
 
     [Fact]

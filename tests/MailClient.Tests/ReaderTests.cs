@@ -149,6 +149,7 @@ public class ReaderTests(MailServer server)
         using var app = new TestApp();
         File.WriteAllText(app.Paths.Settings, """{ "MaxMessageMegabytes": 2, "MaxAttachmentMegabytes": 1 }""");
         var shell = await OpenMailboxAsync(await app.StartAsync(), "ewa");
+        Assert.Equal(1L, await app.SqlAsync("SELECT COUNT(*) FROM contents"));
 
         var reader = await SelectAsync(shell, 0);
         Assert.Equal(ViewState.Empty, reader.State);

@@ -15,7 +15,7 @@ rm -rf "$dir" && mkdir -p "$dir/run" "$dir/state"
 openssl req -x509 -newkey rsa:2048 -nodes -keyout "$dir/key.pem" -out "$dir/cert.pem" -days 3650 -subj "/CN=localhost" \
   -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -addext "basicConstraints=critical,CA:TRUE" 2>/dev/null
 cp "$dir/cert.pem" /usr/local/share/ca-certificates/mailclient-test.crt && update-ca-certificates >/dev/null 2>&1
-for u in anna bartek celina dorota ewa filip gosia henryk iwona; do
+for u in anna bartek celina dorota ewa filip gosia henryk iwona jan; do
   echo "$u@localhost:{PLAIN}$u-haslo" >> "$dir/users"; mkdir -p "$dir/home/$u@localhost/Maildir/"{cur,new,tmp}
 done
 chown -R dovecot:dovecot "$dir/home"
