@@ -33,7 +33,7 @@ public interface IMessageRepository
     /// <summary>Stores the MIME source, then drops the oldest stored contents beyond the cache limit.</summary>
     Task SaveContentAsync(long messageId, byte[] raw, long maxCacheBytes, CancellationToken cancellationToken);
 
-    /// <summary>The folder's messages on the server whose content is not stored, newest first.</summary>
+    /// <summary>The folder's messages without local changes whose content is not stored, newest first.</summary>
     Task<IReadOnlyList<MessageSummary>> GetMessagesWithoutContentAsync(long folderId, CancellationToken cancellationToken);
 
     /// <summary>Newest first; a search matches the subject or the sender.</summary>
@@ -70,7 +70,10 @@ public interface IOperationRepository
     /// <summary>Waiting operations in the order they were made; conflicts are left out.</summary>
     Task<IReadOnlyList<PendingOperation>> GetQueueAsync(CancellationToken cancellationToken);
 
-    /// <summary>Removes the done operation; a move stores the message's new UID, or drops the local copy when there is none.</summary>
+    /// <summary>
+    /// Removes the done operation; a move gives the message's new UID to its later operations and to the
+    /// message still in the target folder, or drops the local copy when there is none.
+    /// </summary>
     Task CompleteAsync(PendingOperation operation, uint? movedUid, CancellationToken cancellationToken);
 
     Task MarkConflictAsync(PendingOperation operation, string error, CancellationToken cancellationToken);

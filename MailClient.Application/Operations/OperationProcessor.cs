@@ -38,7 +38,8 @@ public sealed class OperationProcessor
     public async Task ProcessAsync(CancellationToken cancellationToken)
     {
         var accounts = await _accounts.GetAccountsAsync(cancellationToken);
-        foreach (var operation in await _operations.GetQueueAsync(cancellationToken))
+        // The queue is read again after each operation: a completed move changes the UID the next one uses.
+        while ((await _operations.GetQueueAsync(cancellationToken)).FirstOrDefault() is { } operation)
         {
             var draft = operation.DraftId is { } id ? await _drafts.GetDraftAsync(id, cancellationToken) : null;
             try

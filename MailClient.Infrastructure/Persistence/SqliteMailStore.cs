@@ -95,7 +95,7 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
 
     public async Task<IReadOnlyList<MessageSummary>> GetMessagesWithoutContentAsync(long folderId, CancellationToken cancellationToken) =>
         await QueryAsync($"""
-            SELECT {MessageColumns} FROM messages WHERE folder_id = $folder AND uid > 0 AND id NOT IN (SELECT message_id FROM contents)
+            SELECT {MessageColumns} FROM messages WHERE folder_id = $folder AND pending = 0 AND id NOT IN (SELECT message_id FROM contents)
             ORDER BY date DESC, id DESC
             """, ReadMessage, cancellationToken, ("$folder", folderId));
 
@@ -213,11 +213,12 @@ public sealed class SqliteMailStore : IAccountRepository, IFolderRepository, IMe
     public Task CompleteAsync(PendingOperation operation, uint? movedUid, CancellationToken cancellationToken) =>
         ExecuteAsync("""
             DELETE FROM operations WHERE id = $op;
-            UPDATE messages SET uid = COALESCE($uid, uid) WHERE id = $message AND $move = 1;
+            UPDATE operations SET uid = $uid WHERE message_id = $message AND $move = 1 AND $uid IS NOT NULL;
+            UPDATE messages SET uid = COALESCE($uid, uid) WHERE id = $message AND $move = 1 AND folder_id = $target;
             DELETE FROM messages WHERE id = $message AND $move = 1 AND $uid IS NULL;
             UPDATE messages SET pending = 0 WHERE id = $message AND NOT EXISTS (SELECT 1 FROM operations WHERE message_id = $message);
             """, cancellationToken, ("$op", operation.Id), ("$uid", movedUid), ("$message", operation.MessageId),
-            ("$move", operation.Kind == OperationKind.Move));
+            ("$move", operation.Kind == OperationKind.Move), ("$target", operation.TargetFolderId));
 
     public Task MarkConflictAsync(PendingOperation operation, string error, CancellationToken cancellationToken) =>
         ExecuteAsync("UPDATE operations SET conflict = 1, last_error = $error WHERE id = $id", cancellationToken, ("$id", operation.Id), ("$error", error));

@@ -113,13 +113,15 @@ public class ReaderTests(MailServer server)
             await reader.ToggleReadCommand.ExecuteAsync(null);
             await TestApp.Until(() => !shell.IsSyncing);
             Assert.True(shell.SelectedMessage!.HasPendingChanges);
+            await reader.DeleteCommand.ExecuteAsync(null);
+            await reader.RestoreCommand.ExecuteAsync(null);
         }
         finally
         {
             server.Resume();
         }
         await shell.SyncNowCommand.ExecuteAsync(null);
-        Assert.Equal(MessageFlags.None, await FlagsOnServerAsync("bartek", "INBOX", "zachowania"));
+        Assert.Equal(MessageFlags.None, await FlagsOnServerAsync("bartek", "INBOX", "zachowania") & ~MessageFlags.Recent);
         Assert.False(shell.Messages.Single(m => m.Subject == "Do zachowania").HasPendingChanges);
 
         using (var client = await MailServer.ImapAsync("bartek@localhost"))
