@@ -105,6 +105,27 @@ public class MailboxTests(MailServer server)
     }
 
     [Fact]
+    public async Task Closing_the_window_while_a_sync_waits_to_retry_ends_it_quietly()
+    {
+        var app = await new TestApp().StartAsync();
+        await app.AddAccountAsync("ewa");
+        var shell = app.Get<ShellViewModel>();
+        server.Stop();
+        try
+        {
+            await shell.InitializeAsync();
+            Assert.True(shell.IsSyncing);
+            app.Dispose();
+            await TestApp.Until(() => shell.SyncNowCommand.ExecutionTask!.IsCompleted);
+            Assert.True(shell.SyncNowCommand.ExecutionTask.IsCompletedSuccessfully);
+        }
+        finally
+        {
+            server.Resume();
+        }
+    }
+
+    [Fact]
     public async Task Retry_repeats_only_transient_failures_with_growing_delays()
     {
         var policy = new RetryPolicy(RetryOptions.Default with { BaseDelay = TimeSpan.FromMilliseconds(10) }, new FixedJitter());

@@ -135,6 +135,7 @@ public class ReaderTests(MailServer server)
         await TestApp.Until(() => shell.ConflictCount == 1);
         await shell.DismissConflictsCommand.ExecuteAsync(null);
         Assert.Equal(0, shell.ConflictCount);
+        await TestApp.Until(() => !shell.IsSyncing);
         Assert.Equal(["Do zachowania"], shell.Messages.Select(m => m.Subject));
     }
 

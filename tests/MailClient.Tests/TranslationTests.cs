@@ -86,7 +86,7 @@ public class TranslationTests
             Assert.Equal((TranslationState.Completed, false, "[pl] Meeting tomorrow"), (reader.TranslationState, reader.IsDemoTranslation, reader.TranslatedSubject));
             Assert.StartsWith("[pl] Treść: Meeting tomorrow", reader.TranslatedBody);
             Assert.StartsWith("<h1>[pl] Meeting tomorrow</h1>", reader.TranslatedHtml);
-            Assert.Single(calls);
+            await TestApp.Until(() => calls.Count == 1);
 
             await app.Get<ISecretSettings>().SetTranslatorKeyAsync("zly-klucz", default);
             await reader.TranslateCommand.ExecuteAsync(null);

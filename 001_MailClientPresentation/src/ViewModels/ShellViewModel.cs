@@ -202,6 +202,9 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
             }
             while (_syncRequested);
         }
+        catch (OperationCanceledException) when (_stop.IsCancellationRequested)
+        {
+        }
         catch (Exception e) when (e is not OperationCanceledException)
         {
             Banner = ErrorClassifier.ToUserError(e);
