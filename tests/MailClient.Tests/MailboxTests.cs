@@ -117,7 +117,7 @@ public class MailboxTests(MailServer server)
             Assert.True(shell.IsSyncing);
             app.Dispose();
             await TestApp.Until(() => shell.SyncNowCommand.ExecutionTask!.IsCompleted);
-            Assert.True(shell.SyncNowCommand.ExecutionTask.IsCompletedSuccessfully);
+            Assert.True(shell.SyncNowCommand.ExecutionTask!.IsCompletedSuccessfully);
         }
         finally
         {
