@@ -75,4 +75,18 @@ public class ComposeTests
         Assert.True(vm.IsError);
         Assert.Equal("Odrzucono adresata", vm.StatusText);
     }
+
+    [Fact]
+    public async Task Closing_with_unsaved_text_and_no_sender_keeps_the_window_open()
+    {
+        var vm = Open(new(ComposeMode.New, null, null));
+        var closed = false;
+        vm.CloseRequested += (_, _) => closed = true;
+        (vm.SelectedAccount, vm.Body) = (null, "Tekst");
+
+        await vm.CloseCommand.ExecuteAsync(null);
+
+        Assert.False(closed);
+        Assert.NotNull(vm.AccountError);
+    }
 }

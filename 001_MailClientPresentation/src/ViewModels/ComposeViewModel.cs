@@ -266,8 +266,12 @@ public sealed partial class ComposeViewModel : ObservableObject
     [RelayCommand]
     private async Task CloseAsync()
     {
-        // Closing saves unsaved edits first, so text typed since the last save is not lost.
-        await SaveIfDirtyAsync();
+        // Closing saves unsaved edits first; while they stay unsaved (no sender account or a failed
+        // save) the window stays open with the error shown, so typed text is not lost.
+        if (_dirty)
+            await SaveDraftAsync();
+        if (_dirty)
+            return;
         CloseRequested?.Invoke(this, EventArgs.Empty);
     }
 

@@ -220,6 +220,7 @@ public sealed partial class SettingsViewModel : ObservableObject
             // returns.
             await _secretSettings.SetTranslatorKeyAsync(null, CancellationToken.None);
             HasAzureKey = false;
+            IsError = false;
             StatusText = "Usunięto klucz usługi tłumaczeń.";
         }
     }
@@ -241,6 +242,7 @@ public sealed partial class SettingsViewModel : ObservableObject
         try
         {
             var removed = await _messages.ClearCachedContentAsync(CancellationToken.None);
+            IsError = false;
             StatusText = $"Wyczyszczono treść {removed} wiadomości. Zostanie pobrana ponownie podczas synchronizacji.";
             // Refreshed only after a successful clear; on failure the previous size text stays and
             // the error goes to a dialog rather than the status line.
