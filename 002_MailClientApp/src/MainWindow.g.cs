@@ -408,7 +408,7 @@ namespace MailClient.App
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.UI.Xaml.Markup.Compiler"," 3.0.0.2506")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::WinRT.WinRTRuntimeClassNameAttribute("Microsoft.UI.Xaml.Markup.IComponentConnector")]
-        [global::WinRT.WinRTExposedTypeAttribute(typeof(WinRT.PelleViaVtableClasses.MailClient_App_Views_SettingsView_SettingsView_obj1_BindingsWinRTTypeDetails))]
+        [global::WinRT.WinRTExposedTypeAttribute(typeof(WinRT.PelleViaVtableClasses.MailClient_App_MainWindow_MainWindow_obj1_BindingsWinRTTypeDetails))]
         private partial class MainWindow_obj1_Bindings: global::Microsoft.UI.Xaml.Markup.IComponentConnector, IMainWindow_Bindings
         {
             /// <summary>

@@ -215,12 +215,13 @@ public sealed partial class MainWindow : Window
         {
             BannerBar.Title = banner.Title;
             // Inside this branch banner is non-null, so the bar is always opened here. In the else
-            // branch IsOpen is left as it was, and only the text is cleared.
+            // branch the bar is closed and its text cleared.
             BannerBar.IsOpen = M.IsNotNull(banner);
             BannerBar.Message = M.BannerMessage(banner);
         }
         else
         {
+            BannerBar.IsOpen = false;
             BannerBar.Title = null;
             BannerBar.Message = null;
         }
@@ -275,10 +276,12 @@ public sealed partial class MainWindow : Window
         WebViewReader.Visibility = M.Collapsed(reader.ShowPlainText);
         PlainTextScroll.Visibility = M.Visible(reader.ShowPlainText);
         PlainTextBlock.Text = reader.PlainText;
-        if (!ReferenceEquals(_shownHtml, reader.BodyHtml))
+        // A completed translation replaces the body in the web view until it is hidden.
+        var html = reader.TranslatedHtml ?? reader.BodyHtml;
+        if (!ReferenceEquals(_shownHtml, html))
         {
-            _shownHtml = reader.BodyHtml;
-            WebViewReader.NavigateToString(reader.BodyHtml ?? "<html><body></body></html>");
+            _shownHtml = html;
+            WebViewReader.NavigateToString(html ?? "<html><body></body></html>");
         }
 
         TranslationBar.CloseButtonCommand = reader.HideTranslationCommand;
@@ -388,9 +391,9 @@ public sealed partial class MainWindow : Window
             var script1 = $"var h1 = document.evaluate('//h1', document, null, XPathResult.ORDERED_NODE_SNAPSHOT_TYPE, null ); if (h1.snapshotLength > 0) {{ h1.snapshotItem(0).innerHTML = {safeT}; }} else {{ var b = document.body; var newNode = document.createElement('h1'); newNode.innerHTML = {safeT}; b.insertBefore(newNode, b.firstChild); }}";
             await WebViewReader.CoreWebView2.ExecuteScriptAsync(script1);
             
-            // Must run after script1. It removes every body child except H1 and SCRIPT nodes, so
-            // only the translated subject heading remains.
-            var script2 = "var b = document.querySelector('body'); if(b) { [...document.body.childNodes].forEach(node => { if(node.nodeName!=='H1' && node.nodeName!=='SCRIPT') { node.remove(); } }); }";
+            // Must run after script1. It removes every body child except H1, PRE and SCRIPT nodes, so
+            // only the translated subject heading and body remain.
+            var script2 = "var b = document.querySelector('body'); if(b) { [...document.body.childNodes].forEach(node => { if(node.nodeName!=='H1' && node.nodeName!=='PRE' && node.nodeName!=='SCRIPT') { node.remove(); } }); }";
             await WebViewReader.CoreWebView2.ExecuteScriptAsync(script2);
         }
     }
