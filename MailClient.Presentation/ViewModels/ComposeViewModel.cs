@@ -15,17 +15,17 @@ namespace MailClient.Presentation.ViewModels;
 /// </summary>
 public sealed partial class ComposeViewModel : ObservableObject
 {
-    private readonly SendService safety;
-    private readonly IDraftRepository drafts;
-    private readonly Func<CancellationToken, Task> processQueue;
+    private readonly SendService _sendService;
+    private readonly IDraftRepository _drafts;
+    private readonly Func<CancellationToken, Task> _processQueue;
     private Draft _draft;
     private bool _dirty;
 
     public ComposeViewModel(SendService sendService, IDraftRepository drafts, Func<CancellationToken, Task> processQueue)
     {
-        this.safety = sendService;
-        this.drafts = drafts;
-        this.processQueue = processQueue;
+        _sendService = sendService;
+        _drafts = drafts;
+        _processQueue = processQueue;
         _draft = new Draft { Id = Guid.NewGuid(), AccountId = string.Empty };
         Accounts = Array.Empty<Account>();
         _to = string.Empty;
@@ -190,7 +190,7 @@ public sealed partial class ComposeViewModel : ObservableObject
         {
             // The saved draft is always marked Working, and the returned copy replaces the local
             // one so later saves keep the stored identity.
-            var saved = await safety.SaveDraftAsync(Snapshot() with { State = DraftState.Working }, CancellationToken.None);
+            var saved = await _sendService.SaveDraftAsync(Snapshot() with { State = DraftState.Working }, CancellationToken.None);
             _draft = saved;
             _dirty = false;
             IsError = false;
@@ -214,7 +214,7 @@ public sealed partial class ComposeViewModel : ObservableObject
         {
             // The snapshot is stored even when validation fails, which is why the status text
             // below says the content was saved.
-            var result = await safety.QueueSendAsync(Snapshot(), CancellationToken.None);
+            var result = await _sendService.QueueSendAsync(Snapshot(), CancellationToken.None);
             _draft = result.Draft;
             _dirty = false;
             if (!result.Queued)
@@ -231,9 +231,9 @@ public sealed partial class ComposeViewModel : ObservableObject
             StatusText = "Wysyłanie…";
             // Runs the queue right away so a successful send can close the window without waiting
             // for a background pass.
-            await processQueue(CancellationToken.None);
+            await _processQueue(CancellationToken.None);
             // Czytamy świeży stan z bazy, nie z wyniku kolejkowania.
-            var current = await drafts.GetDraftAsync(_draft.Id, CancellationToken.None);
+            var current = await _drafts.GetDraftAsync(_draft.Id, CancellationToken.None);
             // A draft that is gone or marked Sent counts as delivered; any other state keeps the
             // window open with the stored error.
             if (current is null || current.State == DraftState.Sent)
@@ -246,10 +246,9 @@ public sealed partial class ComposeViewModel : ObservableObject
             IsError = current.State == DraftState.Failed;
             // Failed means it will not be retried; any other state is left in the queue, shown
             // with the last error or a default connection message.
-            var humanOutcome = current.State == DraftState.Failed
+            StatusText = current.State == DraftState.Failed
                 ? current.LastError ?? "Nie wysłano. Wiadomość pozostaje w wersjach roboczych."
                 : (current.LastError ?? "Brak połączenia.") + " Wiadomość czeka w kolejce i zostanie wysłana automatycznie.";
-            StatusText = humanOutcome;
         }
         catch (Exception exception) when (exception is not OperationCanceledException)
         {

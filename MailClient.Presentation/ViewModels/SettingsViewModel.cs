@@ -107,7 +107,7 @@ public sealed partial class SettingsViewModel : ObservableObject
     /// Fills the form from the current settings snapshot, then asks the secret store only whether
     /// keys exist; the key values themselves are never loaded into the form.
     /// </summary>
-    public async System.Threading.Tasks.Task LoadAsync()
+    public async Task LoadAsync()
     {
         var s = _settings.Current;
         SyncIntervalMinutes = s.SyncIntervalMinutes;
@@ -129,7 +129,7 @@ public sealed partial class SettingsViewModel : ObservableObject
         await RefreshCacheSizeAsync();
     }
 
-    private async System.Threading.Tasks.Task RefreshCacheSizeAsync()
+    private async Task RefreshCacheSizeAsync()
     {
         var bytes = await _messages.GetCacheSizeBytesAsync(CancellationToken.None);
         // Widening to long before multiplying keeps the byte limit from overflowing int; the
@@ -140,7 +140,7 @@ public sealed partial class SettingsViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private async System.Threading.Tasks.Task SaveAsync()
+    private async Task SaveAsync()
     {
         StatusText = null;
         IsError = false;
@@ -203,7 +203,7 @@ public sealed partial class SettingsViewModel : ObservableObject
                 ? "Zapisano. Nowe limity zaczną obowiązywać po ponownym uruchomieniu aplikacji."
                 : "Zapisano ustawienia.";
         }
-        catch (System.Exception ex) when (ex is not System.OperationCanceledException)
+        catch (Exception ex) when (ex is not OperationCanceledException)
         {
             var error = ErrorClassifier.ToUserError(ex);
             IsError = true;
@@ -212,7 +212,7 @@ public sealed partial class SettingsViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private async System.Threading.Tasks.Task RemoveAzureKeyAsync()
+    private async Task RemoveAzureKeyAsync()
     {
         if (await _dialogs.ConfirmAsync("Usunąć klucz?", "Klucz Azure Translator zostanie usunięty z chronionego magazynu. Tłumaczenie przestanie działać do czasu podania nowego klucza.", "Usuń klucz", "Anuluj"))
         {
@@ -226,7 +226,7 @@ public sealed partial class SettingsViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private async System.Threading.Tasks.Task ClearCacheAsync()
+    private async Task ClearCacheAsync()
     {
         var confirmed = await _dialogs.ConfirmAsync(
             "Wyczyścić lokalny cache?",
@@ -248,7 +248,7 @@ public sealed partial class SettingsViewModel : ObservableObject
             // the error goes to a dialog rather than the status line.
             await RefreshCacheSizeAsync();
         }
-        catch (System.Exception ex) when (ex is not System.OperationCanceledException)
+        catch (Exception ex) when (ex is not OperationCanceledException)
         {
             await _dialogs.ShowErrorAsync(ErrorClassifier.ToUserError(ex));
         }
