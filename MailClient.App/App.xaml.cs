@@ -2,6 +2,7 @@ using System.Runtime.InteropServices;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using Microsoft.Windows.AppLifecycle;
 using Microsoft.Windows.AppNotifications;
 using MailClient.Application.Errors;
@@ -245,21 +246,21 @@ public sealed partial class App : Microsoft.UI.Xaml.Application, IDisposable
     {
         // Built entirely in code so it does not depend on MainWindow or services that may have
         // failed to start.
-        var window = new Microsoft.UI.Xaml.Window { Title = "Poczta – błąd uruchomienia" };
-        var panel = new Microsoft.UI.Xaml.Controls.StackPanel { Spacing = 12, Padding = new Microsoft.UI.Xaml.Thickness(32), MaxWidth = 560 };
-        panel.Children.Add(new Microsoft.UI.Xaml.Controls.TextBlock
+        var window = new Window { Title = "Poczta – błąd uruchomienia" };
+        var panel = new StackPanel { Spacing = 12, Padding = new Thickness(32), MaxWidth = 560 };
+        panel.Children.Add(new TextBlock
         {
             Text = "Nie udało się uruchomić aplikacji",
-            Style = (Microsoft.UI.Xaml.Style)Microsoft.UI.Xaml.Application.Current.Resources["SubtitleTextBlockStyle"],
+            Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["SubtitleTextBlockStyle"],
         });
-        panel.Children.Add(new Microsoft.UI.Xaml.Controls.TextBlock
+        panel.Children.Add(new TextBlock
         {
             Text = "Wystąpił błąd podczas uruchamiania. Szczegóły techniczne (bez Twoich danych) "
                    + "zapisano w pliku %LOCALAPPDATA%\\PelleVia\\diagnostyka-startu.txt. "
                    + "Uruchom aplikację ponownie. Jeśli problem się powtarza, dołącz ten plik do zgłoszenia.",
-            TextWrapping = Microsoft.UI.Xaml.TextWrapping.Wrap,
+            TextWrapping = TextWrapping.Wrap,
         });
-        var close = new Microsoft.UI.Xaml.Controls.Button { Content = "Zamknij" };
+        var close = new Button { Content = "Zamknij" };
         close.Click += (_, _) => window.Close();
         panel.Children.Add(close);
         window.Content = panel;

@@ -50,7 +50,7 @@ public sealed partial class MainWindow : Window
         MessageList.ContainerContentChanging += (sender, e) =>
         {
             if (e.ItemIndex >= ViewModel.Messages.Count - 5)
-                OnFolderListNearBottom(sender, EventArgs.Empty);
+                OnMessageListNearBottom(sender, EventArgs.Empty);
         };
         // Links clicked in a message open in the default browser, never inside the reader.
         var links = services.GetRequiredService<ILinkLauncher>();
@@ -90,7 +90,7 @@ public sealed partial class MainWindow : Window
         }
 
         Activated += OnActivated;
-        this.Closed += OnClosed;
+        Closed += OnClosed;
     }
 
     public ShellViewModel ViewModel { get; }
@@ -320,7 +320,7 @@ public sealed partial class MainWindow : Window
     {
         // Unsubscribes on the first call, so the body runs once per window lifetime, even if that
         // first event is a deactivation.
-        this.Activated -= OnActivated;
+        Activated -= OnActivated;
 
         if (args.WindowActivationState != WindowActivationState.Deactivated)
         {
@@ -363,7 +363,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void OnFolderListNearBottom(object? sender, EventArgs e)
+    private async void OnMessageListNearBottom(object? sender, EventArgs e)
     {
         // Skips the call when nothing remains or a load is still running, because near-bottom
         // events can fire repeatedly while scrolling.
@@ -381,20 +381,20 @@ public sealed partial class MainWindow : Window
     /// </summary>
     private async void WebViewReader_NavigationCompleted(object? sender, CoreWebView2NavigationCompletedEventArgs e)
     {
-        if (ViewModel.Reader is MessageReaderViewModel m && !string.IsNullOrWhiteSpace(m.TranslatedHtml))
+        if (ViewModel.Reader is MessageReaderViewModel reader && !string.IsNullOrWhiteSpace(reader.TranslatedHtml))
         {
             // The subject is HTML-encoded before it is assigned to innerHTML, then JSON-serialized
             // so it lands as a quoted JS string literal.
-            var safeT = JsonSerializer.Serialize(System.Net.WebUtility.HtmlEncode(m.TranslatedSubject ?? string.Empty));
+            var safeSubject = JsonSerializer.Serialize(System.Net.WebUtility.HtmlEncode(reader.TranslatedSubject ?? string.Empty));
             // Replaces the text of the first h1, or inserts a new h1 at the top of the body when
             // none exists.
-            var script1 = $"var h1 = document.evaluate('//h1', document, null, XPathResult.ORDERED_NODE_SNAPSHOT_TYPE, null ); if (h1.snapshotLength > 0) {{ h1.snapshotItem(0).innerHTML = {safeT}; }} else {{ var b = document.body; var newNode = document.createElement('h1'); newNode.innerHTML = {safeT}; b.insertBefore(newNode, b.firstChild); }}";
-            await WebViewReader.CoreWebView2.ExecuteScriptAsync(script1);
+            var headingScript = $"var h1 = document.evaluate('//h1', document, null, XPathResult.ORDERED_NODE_SNAPSHOT_TYPE, null ); if (h1.snapshotLength > 0) {{ h1.snapshotItem(0).innerHTML = {safeSubject}; }} else {{ var b = document.body; var newNode = document.createElement('h1'); newNode.innerHTML = {safeSubject}; b.insertBefore(newNode, b.firstChild); }}";
+            await WebViewReader.CoreWebView2.ExecuteScriptAsync(headingScript);
             
-            // Must run after script1. It removes every body child except H1, PRE and SCRIPT nodes, so
+            // Must run after headingScript. It removes every body child except H1, PRE and SCRIPT nodes, so
             // only the translated subject heading and body remain.
-            var script2 = "var b = document.querySelector('body'); if(b) { [...document.body.childNodes].forEach(node => { if(node.nodeName!=='H1' && node.nodeName!=='PRE' && node.nodeName!=='SCRIPT') { node.remove(); } }); }";
-            await WebViewReader.CoreWebView2.ExecuteScriptAsync(script2);
+            var cleanupScript = "var b = document.querySelector('body'); if(b) { [...document.body.childNodes].forEach(node => { if(node.nodeName!=='H1' && node.nodeName!=='PRE' && node.nodeName!=='SCRIPT') { node.remove(); } }); }";
+            await WebViewReader.CoreWebView2.ExecuteScriptAsync(cleanupScript);
         }
     }
 

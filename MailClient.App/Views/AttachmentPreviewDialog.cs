@@ -12,7 +12,7 @@ public static class AttachmentPreviewDialog
     private const int MaxPdfPages = 5;
     private const int MaxTextChars = 200_000;
 
-    public static async Task ShowAsync(AttachmentPreview preview, Microsoft.UI.Xaml.XamlRoot xamlRoot, Microsoft.UI.Xaml.ElementTheme theme)
+    public static async Task ShowAsync(AttachmentPreview preview, XamlRoot xamlRoot, ElementTheme theme)
     {
         ArgumentNullException.ThrowIfNull(preview);
         UIElement content;
@@ -67,7 +67,7 @@ public static class AttachmentPreviewDialog
                     Text = text.Length > MaxTextChars ? text[..MaxTextChars] + "\n…" : text,
                     TextWrapping = TextWrapping.Wrap,
                     IsTextSelectionEnabled = true,
-                    FontFamily = new Microsoft.UI.Xaml.Media.FontFamily("Cascadia Mono, Consolas")
+                    FontFamily = new FontFamily("Cascadia Mono, Consolas")
                 };
                 break;
         }
@@ -79,7 +79,7 @@ public static class AttachmentPreviewDialog
             CloseButtonText = "Zamknij",
             XamlRoot = xamlRoot,
             RequestedTheme = theme,
-            Style = (Microsoft.UI.Xaml.Style)Microsoft.UI.Xaml.Application.Current.Resources["DefaultContentDialogStyle"],
+            Style = (Style)Microsoft.UI.Xaml.Application.Current.Resources["DefaultContentDialogStyle"],
         };
         await dialog.ShowAsync();
     }
